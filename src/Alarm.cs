@@ -23,6 +23,10 @@ namespace MelviRix.Graph.Trend
 		/// level).
 		/// </summary>
 		protected int			level;
+		/// <summary>
+		/// Lets one band draw at a time.
+		/// </summary>
+		private System.Threading.SemaphoreSlim	semaphore_ = new System.Threading.SemaphoreSlim(1, 1);
 
 		public Alarm(GraphObj parent = null, int x=0, int y=0, int width=0, int height=0, TrendAxis xAxis = null, int level = 0) : base(parent, x, y, width, height)
 		{
@@ -172,7 +176,7 @@ namespace MelviRix.Graph.Trend
 			byte alarminfo = 0;
 
 			// Only the alarm byte is used; min, max and status are discarded.
-			channel.GetMinMax(start, end, ref min, ref max, ref st, ref alarminfo);
+			channel.GetMinMax(start, end, out min, out max, out st, out alarminfo);
 			return (alarminfo & (1 << level)) > 0;
 		}
 

@@ -132,17 +132,17 @@ namespace MelviRix.Graph.Trend
 			var graph = GetParent(typeof(TrendGraph)) as TrendGraph;
 			var trendScreen = graph.scroll as TrendScreen;
 			
-			Rectangle rect;
-			trendScreen.GetLocation(out rect);
+			Rectangle rect = Rectangle.Empty;
+			trendScreen.GetLocation(ref rect);
 			var yMin = rect.Top;
 			var yMax = yMin + trendScreen.Height;
 			
 			Point origin = Point.Empty;
-			trendScreen.GetOrigin(out origin);
+			trendScreen.GetOrigin(ref origin);
 			
 			var axis = graph.XAxis;
 			DataStatus status = 0;
-			var x = axis.GetX(dataNo, out status) + origin.X;
+			var x = axis.GetX(dataNo, ref status) + origin.X;
 			// Printing uses a dotted line.
 			if (!isPrint) {
 				DrawIF.DrawLine(dc, new Point(x, yMin), new Point(x, yMax), MarkColor);
@@ -276,17 +276,17 @@ namespace MelviRix.Graph.Trend
 			var graph = GetParent(typeof(TrendGraph)) as TrendGraph;
 			var trendScreen = graph.scroll as TrendScreen;
 			
-			Rectangle rect;
-			trendScreen.GetLocation(out rect);
+			Rectangle rect = Rectangle.Empty;
+			trendScreen.GetLocation(ref rect);
 			var yMin = rect.Top;
 			var yMax = yMin + trendScreen.Height;
 			
 			var origin = Point.Empty;
-			trendScreen.GetOrigin(out origin);
+			trendScreen.GetOrigin(ref origin);
 			
 			var axis = graph.XAxis;
 			var status = new DataStatus();
-			var x = axis.GetX(dataNo, out status) + origin.X;
+			var x = axis.GetX(dataNo, ref status) + origin.X;
 			
 			// This gives a 5-pixel-wide hit band centred on the line, from x-2 to x+2.
 			Rectangle rc = new Rectangle(x - 2, yMin, 5, yMax - yMin);
@@ -383,10 +383,11 @@ namespace MelviRix.Graph.Trend
 			var graph = GetParent(typeof(TrendGraph)) as TrendGraph;
 			var axis = graph.XAxis;
 			var grid = graph.scroll as TrendScreen;
-			grid.GetLocation(out drawRect);
+			drawRect = Rectangle.Empty;
+			grid.GetLocation(ref drawRect);
 			Point origin = Point.Empty;
-			grid.GetOrigin(out origin);
-			point.X = axis.GetX(dataNo, out status) + origin.X;
+			grid.GetOrigin(ref origin);
+			point.X = axis.GetX(dataNo, ref status) + origin.X;
 			
 			int y = 0;
 			var wave = GetWave(waveNo);
@@ -397,10 +398,10 @@ namespace MelviRix.Graph.Trend
 				// When the value is not plottable, or y falls outside the Int16 range, or the wave
 				// is paused, the anchor goes to the top of the draw area.
 				if (status == 0 || status == DataStatus.IN_OPERATION || status == DataStatus.DATA_TRIGGER) {
-					y = wave.GetY(value, out status);
+					y = wave.GetY(value, ref status);
 					if (y > Int16.MinValue && y < Int16.MaxValue && status != DataStatus.Pause) {
-						Rectangle r;
-						graph.GetLocation(out r);
+						Rectangle r = Rectangle.Empty;
+						graph.GetLocation(ref r);
 						y += r.Top;
 					} else {
 						y = drawRect.Top;
@@ -446,7 +447,7 @@ namespace MelviRix.Graph.Trend
 			
 			var axis = (GetParent(typeof(TrendGraph)) as TrendGraph).XAxis;
 			DataStatus statCenter = 0;
-			var center = axis.GetX(dataNo, out statCenter);
+			var center = axis.GetX(dataNo, ref statCenter);
 			var min = center;
 			var max = center;
 			if (min > rc.Left) {

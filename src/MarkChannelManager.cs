@@ -123,7 +123,7 @@ namespace MelviRix.Graph.Trend
 		{
 			bool ret = false;
 			var offset = new Point(0, 0);
-			this.GetOrigin(out offset);
+			this.GetOrigin(ref offset);
 			// The point is moved into content coordinates before the marks are hit-tested.
 			point.Offset(offset);
 			if (children != null) {

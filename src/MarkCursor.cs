@@ -194,7 +194,7 @@ namespace MelviRix.Graph.Trend
 				{
 					xPos = xpos2;
 				}
-				DrawIF.DrawDotLine(dc, new Point(xPos, locationScreen.Top), new Point(xPos, locationScreen.Bottom), this.MarkColor);
+				DrawIF.DrawDotLine(dc, new Point(xPos, locationScreen.Top), new Point(xPos, locationScreen.Bottom), MarkColor);
 			}
 
 			DrawIF.RestoreState(dc);

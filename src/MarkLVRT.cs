@@ -363,8 +363,8 @@ namespace MelviRix.Graph.Trend
       TrendGraph parent = this.GetParent(typeof(TrendGraph)) as TrendGraph;
       DataStatus status = DataStatus.DIFF_GREATER;
       int result = wave.GetY(value, ref status);
-      Rectangle rect;
-      parent.GetLocation(out rect);
+      Rectangle rect = Rectangle.Empty;
+      parent.GetLocation(ref rect);
 
       return result + rect.Top;
     }
@@ -382,8 +382,8 @@ namespace MelviRix.Graph.Trend
           TrendScreen scroll = (parent.scroll as TrendScreen);
 
           int y = point.Y - scroll.Transformation().Y;
-          Rectangle rect;
-          parent.GetLocation(out rect);
+          Rectangle rect = Rectangle.Empty;
+          parent.GetLocation(ref rect);
           y = y - rect.Top;
           yAxis.GetValue(y, ref value);
         }

@@ -429,7 +429,7 @@ namespace MelviRix.Graph.Trend
 		protected virtual void UpdateNoteRect(Rectangle rc)
 		{
 			this.rcNote = rc;
-			XAxis xAxis = (GetParent(typeof(TrendGraph)) as TrendGraph).XAxis;
+			TrendAxis xAxis = (GetParent(typeof(TrendGraph)) as TrendGraph).XAxis;
 			DataStatus status = DataStatus.Normal;
 			// The box edges are compared with the axis X of the anchor to find how far the callout
 			// reaches on each side.

@@ -33,7 +33,7 @@ namespace MelviRix.Graph.Trend
                 scroll.GetLocation(ref rect);
                 rect.Inflate(1, 1);
                 PColor col1 = default(PColor), col2 = default(PColor);
-                GetShadeColor(GetBackground(), ref col1, ref col2);
+                GetShadeColor(GetBackground(), out col1, out col2);
                 DrawIF.DrawShadowedRect(dc, rect, borderWidth, col2, col1);
             }
         }
@@ -194,7 +194,7 @@ namespace MelviRix.Graph.Trend
             axis.SetOriginNo(dataProvider.OriginNo);
             axis.SetInterval(dataProvider.Interval);
             axis.SetOrigin(dataProvider.OriginTime);
-            axis.SetDispMode(TimeMode.AbsTime);
+            axis.SetDispMode(TimeMode.Absolute);
             // A new provider restarts the count at 0, clears the screen data and clears both
             // cursors. This way the first update treats every sample as new.
             nextDataNo = 0;

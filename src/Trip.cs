@@ -171,7 +171,7 @@ namespace MelviRix.Graph.Trend
             double new_value = 0;
             double min = this.axis.axisMin;
             double max = this.axis.axisMax;
-            this.axis.GetValue(y, out new_value);
+            this.axis.GetValue(y, ref new_value);
             // An axis can run from a larger to a smaller value, so the bounds are ordered before
             // clamping.
             if (min > max)
@@ -368,7 +368,7 @@ namespace MelviRix.Graph.Trend
             // lies in the axis rectangle decides validity.
             status = DataStatus.Normal;
             point = new System.Drawing.Point(0, 0);
-            point.Y = this.axis.GetY(this.value, out status);
+            point.Y = this.axis.GetY(this.value, ref status);
             // Bottom is exclusive, so a value exactly at the bottom edge counts as invalid and is
             // not drawn.
             if (point.Y < this.axis.Rect.Top || point.Y >= this.axis.Rect.Bottom)

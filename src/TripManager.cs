@@ -71,7 +71,7 @@ namespace MelviRix.Graph.Trend
         /// <param name="dc">描画デバイス</param>
         public override void Erase(object dc)
         {
-            System.Drawing.Rectangle rect;
+            System.Drawing.Rectangle rect = System.Drawing.Rectangle.Empty;
             // An empty rectangle has nothing to erase, so state is not touched.
             if (this.Rect.IsEmpty)
             {
@@ -79,7 +79,7 @@ namespace MelviRix.Graph.Trend
             }
             DrawIF.SaveState(dc);
             this.Clip(dc);
-            this.GetLocation(out rect);
+            this.GetLocation(ref rect);
             DrawIF.FillRectangle(dc, this.GetBackground(), rect);
             DrawIF.RestoreState(dc);
         }

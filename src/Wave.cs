@@ -103,16 +103,13 @@ namespace MelviRix.Graph.Trend
         /// <param name="alarm">警報レベル</param>
         public void GetData(long no, out double data, out DataStatus status, out byte alarm)
         {
+            // With no channel every point reads as NoData with value 0.
+            data = 0;
+            status = DataStatus.NoData;
+            alarm = 0;
             if (null != this.channel)
             {
-                this.channel.GetData(no, out data, out status, out alarm);
-            }
-            else
-            {
-                // With no channel every point reads as NoData with value 0.
-                data = 0;
-                status = DataStatus.NoData;
-                alarm = 0;
+                this.channel.GetData(no, ref data, ref status, ref alarm);
             }
         }
 
@@ -124,7 +121,7 @@ namespace MelviRix.Graph.Trend
         /// <returns>座標</returns>
         public int GetY(double data, ref DataStatus status)
         {
-            return yAxis.GetY(data, out status);
+            return yAxis.GetY(data, ref status);
         }
 
         /// <summary>
@@ -238,19 +235,19 @@ namespace MelviRix.Graph.Trend
                 for (long i = start; i <= end; i++)
                 {
                     DataStatus status;
-                    double data;
-                    byte alarm;
+                    double data = 0;
+                    byte alarm = 0;
                     status = DataStatus.Normal;
                     // The status from GetX is discarded because GetData overwrites it.
-                    before.X = xAxis.GetX(i, out status) + offset.X;
-                    channel.GetData(i, out data, out status, out alarm);
+                    before.X = xAxis.GetX(i, ref status) + offset.X;
+                    channel.GetData(i, ref data, ref status, ref alarm);
 
                     // 無データと書換禁止データ以外には値を入れる。
                     if (DataStatus.Normal == status
                         || DataStatus.NoRecord == status
                         || DataStatus.NoConnect == status)
                     {
-                        before.Y = yAxis.GetY(data, out status) + offset.Y + 1;
+                        before.Y = yAxis.GetY(data, ref status) + offset.Y + 1;
                         if (DataStatus.Normal == status)
                         {
                             // とんちを効かせて、画面外にも表示可能に
@@ -309,8 +306,8 @@ namespace MelviRix.Graph.Trend
                 // down on a reversed axis, so a flat column still shows a visible pixel.
                 int up = offset.Y + 1 + ((this.yAxis.axisMin < this.yAxis.axisMax) ? -1 : 1);
                 DataStatus status = DataStatus.Normal;
-                int swidth = this.xAxis.GetVX(start, out status);
-                int ewidth = this.xAxis.GetVX(end, out status);
+                int swidth = this.xAxis.GetVX(start, ref status);
+                int ewidth = this.xAxis.GetVX(end, ref status);
                 for (int offsetWidth = swidth; offsetWidth <= ewidth; ++offsetWidth)
                 {
                     var startDataNo = this.xAxis.GetDataNo(offsetWidth);
@@ -324,14 +321,14 @@ namespace MelviRix.Graph.Trend
                     {
                         continue;
                     }
-                    int x = this.xAxis.GetX(startDataNo, out status) + offset.X;
+                    int x = this.xAxis.GetX(startDataNo, ref status) + offset.X;
                     if (status != DataStatus.Normal)
                     {
                         continue;
                     }
                     int y1;
                     int y2;
-                    this.yAxis.GetY(min, DataStatus.Normal, max, DataStatus.Normal, out y1, out y2, out status);
+                    this.yAxis.GetY(min, DataStatus.Normal, max, DataStatus.Normal, out y1, out y2, ref status);
                     if (status != DataStatus.Normal)
                     {
                         continue;
@@ -382,18 +379,18 @@ namespace MelviRix.Graph.Trend
                 for (long i = start; i <= end; i++)
                 {
                     DataStatus status;
-                    double data;
-                    byte alarm;
+                    double data = 0;
+                    byte alarm = 0;
                     status = DataStatus.Normal;
-                    before.X = now.X = xAxis.GetX(i, out status) + offset.X;
-                    channel.GetData(i, out data, out status, out alarm);
+                    before.X = now.X = xAxis.GetX(i, ref status) + offset.X;
+                    channel.GetData(i, ref data, ref status, ref alarm);
 
                     // 無データと書換禁止データ以外には値を入れる。
                     if (DataStatus.Normal == status
                         || DataStatus.NoRecord == status
                         || DataStatus.NoConnect == status)
                     {
-                        int yPos = yAxis.GetY(data, out status);
+                        int yPos = yAxis.GetY(data, ref status);
                         if (DataStatus.Normal == status)
                         {
                             // The upper edge is built at the front of the list and the lower edge
@@ -473,8 +470,8 @@ namespace MelviRix.Graph.Trend
                 int down = offset.Y + 1 + ((this.yAxis.axisMin < this.yAxis.axisMax) ? lineWidth : -lineWidth);
                 int up = offset.Y + 1 + ((this.yAxis.axisMin < this.yAxis.axisMax) ? -(lineWidth + 1) : lineWidth + 1);
                 DataStatus status = DataStatus.Normal;
-                int swidth = this.xAxis.GetVX(start, out status);
-                int ewidth = this.xAxis.GetVX(end, out status);
+                int swidth = this.xAxis.GetVX(start, ref status);
+                int ewidth = this.xAxis.GetVX(end, ref status);
                 for (int offsetWidth = swidth; offsetWidth <= ewidth; ++offsetWidth)
                 {
                     var startDataNo = this.xAxis.GetDataNo(offsetWidth);
@@ -486,14 +483,14 @@ namespace MelviRix.Graph.Trend
                     {
                         continue;
                     }
-                    int x = this.xAxis.GetX(startDataNo, out status) + offset.X;
+                    int x = this.xAxis.GetX(startDataNo, ref status) + offset.X;
                     if (status != DataStatus.Normal)
                     {
                         continue;
                     }
                     int y1;
                     int y2;
-                    this.yAxis.GetY(min, DataStatus.Normal, max, DataStatus.Normal, out y1, out y2, out status);
+                    this.yAxis.GetY(min, DataStatus.Normal, max, DataStatus.Normal, out y1, out y2, ref status);
                     if (status != DataStatus.Normal)
                     {
                         continue;

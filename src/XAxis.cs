@@ -38,9 +38,9 @@ namespace MelviRix.Graph.Trend
 
         public override void DrawPrivate(object dc)
         {
-            Rectangle rect;
+            Rectangle rect = Rectangle.Empty;
 
-            GetLocation(out rect);
+            GetLocation(ref rect);
 
             //Axis Line
             DrawIF.DrawLine(dc, new Point(rect.Left, rect.Top), new Point(rect.Right, rect.Top), ForeColor);
@@ -62,9 +62,9 @@ namespace MelviRix.Graph.Trend
 
         public override void DrawLabel(object dc)
         {
-            Rectangle rect;
+            Rectangle rect = Rectangle.Empty;
 
-            GetLocation(out rect);
+            GetLocation(ref rect);
             // The label is pushed below the ticks by one scaled text height plus a margin.
             Rectangle labelRect = new Rectangle(rect.Left, rect.Top + majorGridLength + YS(FontSize + 8), rect.Width, rect.Height - majorGridLength);
 

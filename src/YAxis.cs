@@ -107,9 +107,9 @@ namespace MelviRix.Graph.Trend
 
         public override void Draw(object dc)
         {
-            Rectangle rect;
+            Rectangle rect = Rectangle.Empty;
 
-            GetLocation(out rect);
+            GetLocation(ref rect);
 
             WaveForm wf = GetParent(typeof(WaveForm)) as WaveForm;
             var activeAxisNo = wf.GetActiveYAxisPosition();
@@ -123,11 +123,11 @@ namespace MelviRix.Graph.Trend
 
         public override void DrawGrid(object dc, int pos00, int pos01, PColor color)
         {
-            Rectangle rect;
+            Rectangle rect = Rectangle.Empty;
 
             if (Height > 0)
             {
-                GetLocation(out rect);
+                GetLocation(ref rect);
 
                 double grid = grids[(int)gridDensity];
                 var parent = GetParent(typeof(YAxisScreen)) as YAxisScreen;
@@ -157,11 +157,11 @@ namespace MelviRix.Graph.Trend
 
         public override void DrawGrid(object dc, GridDensity density, int pos00, int pos01, PColor color)
         {
-            Rectangle rect;
+            Rectangle rect = Rectangle.Empty;
 
             if (Height > 0)
             {
-                GetLocation(out rect);
+                GetLocation(ref rect);
 
                 if (axisMin < axisMax)
                     DrawIF.DrawHorizontalLines(dc, pos00, rect.Top, pos01, rect.Top + Height - 1, axisMin, axisMax, grids[(int)density], DashStyle.Solid, color);

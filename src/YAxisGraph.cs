@@ -27,9 +27,9 @@ namespace MelviRix.Graph.Trend
 
         public override void DrawPrivate(object dc)
         {
-            Rectangle rect;
+            Rectangle rect = Rectangle.Empty;
 
-            GetLocation(out rect);
+            GetLocation(ref rect);
             var color = GetBackground();
             PColor cbLeft, cbRight;
 

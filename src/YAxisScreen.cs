@@ -75,18 +75,18 @@ namespace MelviRix.Graph.Trend
                 PColor outLineColor;
                 GetShadeColor(backColor, out inLineColor, out outLineColor);
 
-                Drawer.FillRectangle(dc, backColor, rc);
+                DrawIF.FillRectangle(dc, backColor, rc);
 
                 // left edge
                 Rectangle leftRect = rc;
                 leftRect.Width = borderWidth;
-                Drawer.FillRectangle(dc, outLineColor, leftRect);
+                DrawIF.FillRectangle(dc, outLineColor, leftRect);
 
                 // bottom edge
                 Rectangle bottomRect = rc;
                 bottomRect.Y = bottomRect.Bottom - borderWidth;
                 bottomRect.Height = borderWidth;
-                Drawer.FillRectangle(dc, inLineColor, bottomRect);
+                DrawIF.FillRectangle(dc, inLineColor, bottomRect);
 
                 // The focus frame is drawn only in Free mode, the one mode where scales can be
                 // edited.
@@ -884,8 +884,8 @@ namespace MelviRix.Graph.Trend
                 points[2].X = points[0].X + size / 2;
                 points[2].Y = points[0].Y + size;
 
-                Drawer.FillPolygon(dc, PColor.Cyan, points);
-                Drawer.DrawPolygon(dc, PColor.Black, points, 1);
+                DrawIF.FillPolygon(dc, PColor.Cyan, points);
+                DrawIF.DrawPolygon(dc, PColor.Black, points, 1);
             }
         }
 
@@ -906,7 +906,7 @@ namespace MelviRix.Graph.Trend
                 PColor outColor;
                 DrawHelper.GetShadeColor(axis.BackColor, out inColor, out outColor);
 
-                Drawer.FillShadowedRect(dc, focusRect, 1, BackColor, inColor, outColor);
+                DrawIF.FillShadowedRect(dc, focusRect, 1, BackColor, inColor, outColor);
             }
         }
 
