@@ -188,12 +188,13 @@ namespace MelviRix.Graph.Trend
         }
 
         /// <summary>
-        /// Draws the data that arrived since the last call. In Realtime the newest data is kept in
-        /// view; in Playback the view stays where it is.
+        /// Draws the data that arrived since the last call and sets the scrollbar to it. In Realtime
+        /// the newest data is kept in view; in Playback the view stays where it is.
         /// </summary>
         public void UpdateData()
         {
             trendGraph.UpdateDataFlush(updateMode == UpdateMode.Realtime);
+            trendGraph.UpdateScroll();
         }
 
         public void SetChannel(int no, IChannel channel)

@@ -3,6 +3,10 @@ using MelviRix.Data.Core;
 using MelviRix.Graph.Core;
 using MelviRix.Graph.Trend.Example;
 using MelviRix.Platform;
+using Xunit;
+
+// The graph is drawn from one thread, as in its host window, and its classes share static state.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace MelviRix.Graph.Trend.Tests
 {

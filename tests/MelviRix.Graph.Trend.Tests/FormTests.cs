@@ -1,0 +1,174 @@
+using System;
+using System.Drawing;
+using MelviRix.Data.Core;
+using MelviRix.Graph.Core;
+using MelviRix.Platform;
+using MelviRix.Platform.Drawer;
+using Xunit;
+
+namespace MelviRix.Graph.Trend.Tests
+{
+    /// <summary>The jobs of the form that Create() builds, driven as its caller and host would.</summary>
+    public class FormTests
+    {
+        private static readonly Color Green = Color.FromArgb(0, 255, 0);
+
+        private static Rectangle Location(GraphObj obj)
+        {
+            Rectangle rect = Rectangle.Empty;
+            obj.GetLocation(ref rect);
+            return rect;
+        }
+
+        [Fact]
+        public void RealtimeKeepsTheNewestSampleAtTheRightEdgeAndAUserScrollSwitchesToPlayback()
+        {
+            var host = new Host(Host.Ramp(3000));
+            UpdateMode reported = UpdateMode.Realtime;
+            host.Form.UpdateModeChanged += mode => reported = mode;
+            host.Feed(2000);
+            DataStatus status = DataStatus.Normal;
+            TrendAxis axis = host.TrendGraph.XAxis;
+            Assert.Equal(host.TrendScreen.Width - 1, axis.GetX(1999, ref status) - axis.X);
+
+            Rectangle bar = Location(host.TrendGraph.hScrollbar);
+            Point press = new Point(bar.Right - 30, bar.Top + bar.Height / 2);
+            host.Pane.MouseDown(MouseButtons.Left, press);
+            host.Pane.MouseMove(MouseButtons.Left, new Point(press.X - 300, press.Y));
+            host.Pane.MouseUp(MouseButtons.Left, new Point(press.X - 300, press.Y));
+            Assert.Equal(UpdateMode.Playback, host.Form.GetUpdateMode());
+            Assert.Equal(UpdateMode.Playback, reported);
+
+            long start = host.TrendGraph.GetViewStartDataNo();
+            Assert.True(start < 2000 - host.TrendScreen.Width);
+            host.Feed(3000);
+            Assert.Equal(start, host.TrendGraph.GetViewStartDataNo());
+        }
+
+        [Fact]
+        public void SetChannelReachesTheWaveTheAlarmBandAndTheIndicatorOfItsSlot()
+        {
+            double[] values = new double[100];
+            byte[] alarms = new byte[100];
+            for (int i = 0; i < 100; i++)
+            {
+                values[i] = 50;
+                alarms[i] = 1;
+            }
+            var host = new Host(values, alarms);
+            host.Feed(100);
+            host.Pane.Display();
+            Assert.Same(host.Channel, host.TrendScreen.GetWave(0).GetChannel());
+
+            Rectangle screen = Location(host.TrendScreen);
+            YAxis yAxis = host.Form.GetYAxis(0);
+            int row = Location(yAxis).Top + (int)(0.5 * (yAxis.Height - 1));
+            // The wave runs along 50, the level-0 alarm band lies along the screen's bottom, and
+            // the indicator points at the latest value from the right edge.
+            Assert.Equal(Green, host.Pane.GetPixel(screen.Left + 30, row + 1));
+            Assert.Equal(Green, host.Pane.GetPixel(screen.Left + 30, screen.Bottom - 11));
+            Rectangle indicators = Location(host.TrendGraph.GetChild(typeof(IndicatorGroup)));
+            Assert.Equal(Green, host.Pane.GetPixel(indicators.Left + 4, row));
+        }
+
+        [Fact]
+        public void TimeZoomAndViewWindow()
+        {
+            var host = new Host(Host.Ramp(10000));
+            host.Feed(10000);
+            int width = host.TrendScreen.Width;
+
+            host.TrendGraph.SetDataPerLine(4);
+            Assert.Equal(width * 4, host.TrendGraph.GetViewDataNum());
+            host.TrendGraph.SetViewStartDataNo(4000);
+            Assert.Equal(4000, host.TrendGraph.GetViewStartDataNo());
+
+            host.TrendGraph.SetDataPerLine(-3);
+            Assert.Equal(width / 3 + 1, host.TrendGraph.GetViewDataNum());
+
+            host.TrendGraph.Reset();
+            Assert.Equal(1, host.TrendGraph.GetDataPerLine());
+            Assert.Equal(1, host.TrendGraph.XAxis.DataPerLine);
+        }
+
+        [Fact]
+        public void TimeLabelsShowTheTimeOfDayOrTheTimeSinceTheOrigin()
+        {
+            var host = new Host(Host.Ramp(2000));
+            host.Feed(2000);
+            TrendAxis axis = host.TrendGraph.XAxis;
+            host.TrendGraph.SetViewStartDataNo(0);
+            host.Pane.Display();
+            // One second past the origin (09:30:00) is 100 columns in.
+            Rectangle rect = Location(axis);
+            Assert.True(HasText(host, "09:30:01", rect.Left + 100, rect.Top + 5));
+
+            axis.SetDispMode(TimeMode.Relative);
+            host.Pane.Display();
+            Assert.True(HasText(host, "00:01", rect.Left + 100, rect.Top + 5));
+            Assert.False(HasText(host, "09:30:01", rect.Left + 100, rect.Top + 5));
+        }
+
+        /// <summary>
+        /// Whether the pane shows the text as the axis draws it, with its top at y and centred on x
+        /// or on a column next to it.
+        /// </summary>
+        private static bool HasText(Host host, string text, int x, int y)
+        {
+            const int width = 90, height = 18;
+            using (Bitmap expected = new Bitmap(width, height))
+            using (Graphics g = Graphics.FromImage(expected))
+            {
+                g.Clear(Color.Black);
+                DrawIF.DrawText(g, width / 2, 0, 12, text, PColor.White, Alignment.Center);
+                for (int left = x - width / 2 - 1; left <= x - width / 2 + 1; left++)
+                {
+                    bool same = true;
+                    for (int i = 0; i < width && same; i++)
+                    {
+                        for (int j = 0; j < height && same; j++)
+                        {
+                            same = expected.GetPixel(i, j) == host.Pane.GetPixel(left + i, y + j);
+                        }
+                    }
+                    if (same) return true;
+                }
+            }
+            return false;
+        }
+
+        [Fact]
+        public void PinchZoomsTheTimeAxis()
+        {
+            var host = new Host(Host.Ramp(2000));
+            host.Feed(2000);
+            Rectangle screen = Location(host.TrendScreen);
+            Point point = new Point(screen.Left + 100, screen.Top + 100);
+
+            host.Pane.MouseDown(MouseButtons.Left, point, new PinchGesture());
+            host.Pane.MouseMove(MouseButtons.Left, point, new PinchGesture { Velocity = 1 });
+            Assert.Equal(-2, host.TrendGraph.GetDataPerLine());
+            host.Pane.MouseMove(MouseButtons.Left, point, new PinchGesture { Velocity = -1 });
+            host.Pane.MouseMove(MouseButtons.Left, point, new PinchGesture { Velocity = -1 });
+            host.Pane.MouseUp(MouseButtons.Left, point, new PinchGesture());
+            Assert.Equal(2, host.TrendGraph.GetDataPerLine());
+        }
+
+        [Fact]
+        public void CursorChangedCarriesTheCursorPositions()
+        {
+            var host = new Host(Host.Ramp(500));
+            host.Feed(500);
+            long a = -1, b = -1;
+            host.Form.CursorChanged += (cursorA, cursorB) => { a = cursorA; b = cursorB; };
+            host.TrendGraph.UpdateCursor(100, 200);
+
+            // A right click away from both cursors moves cursor B to the clicked sample.
+            Rectangle screen = Location(host.TrendScreen);
+            host.Pane.MouseDown(MouseButtons.Right, new Point(screen.Left + 300, screen.Top + 50));
+            host.Pane.MouseUp(MouseButtons.Right, new Point(screen.Left + 300, screen.Top + 50));
+            Assert.Equal(100, a);
+            Assert.Equal(300, b);
+        }
+    }
+}
