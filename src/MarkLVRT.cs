@@ -361,7 +361,7 @@ namespace MelviRix.Graph.Trend
     private int GetYPosition(Wave wave, double value)
     {
       TrendGraph parent = this.GetParent(typeof(TrendGraph)) as TrendGraph;
-      DataStatus status = DataStatus.DIFF_GREATER;
+      DataStatus status = DataStatus.GOOD;
       int result = wave.GetY(value, ref status);
       Rectangle rect = Rectangle.Empty;
       parent.GetLocation(ref rect);

@@ -3,7 +3,6 @@ using System.Drawing;
 using MelviRix.Data.Core;
 using MelviRix.Graph.Core;
 using MelviRix.Platform;
-using MelviRix.Platform.Drawer;
 using Xunit;
 
 namespace MelviRix.Graph.Trend.Tests
@@ -11,15 +10,6 @@ namespace MelviRix.Graph.Trend.Tests
     /// <summary>The jobs of the form that Create() builds, driven as its caller and host would.</summary>
     public class FormTests
     {
-        private static readonly Color Green = Color.FromArgb(0, 255, 0);
-
-        private static Rectangle Location(GraphObj obj)
-        {
-            Rectangle rect = Rectangle.Empty;
-            obj.GetLocation(ref rect);
-            return rect;
-        }
-
         [Fact]
         public void RealtimeKeepsTheNewestSampleAtTheRightEdgeAndAUserScrollSwitchesToPlayback()
         {
@@ -31,7 +21,7 @@ namespace MelviRix.Graph.Trend.Tests
             TrendAxis axis = host.TrendGraph.XAxis;
             Assert.Equal(host.TrendScreen.Width - 1, axis.GetX(1999, ref status) - axis.X);
 
-            Rectangle bar = Location(host.TrendGraph.hScrollbar);
+            Rectangle bar = Host.Location(host.TrendGraph.hScrollbar);
             Point press = new Point(bar.Right - 30, bar.Top + bar.Height / 2);
             host.Pane.MouseDown(MouseButtons.Left, press);
             host.Pane.MouseMove(MouseButtons.Left, new Point(press.X - 300, press.Y));
@@ -60,15 +50,15 @@ namespace MelviRix.Graph.Trend.Tests
             host.Pane.Display();
             Assert.Same(host.Channel, host.TrendScreen.GetWave(0).GetChannel());
 
-            Rectangle screen = Location(host.TrendScreen);
+            Rectangle screen = Host.Location(host.TrendScreen);
             YAxis yAxis = host.Form.GetYAxis(0);
-            int row = Location(yAxis).Top + (int)(0.5 * (yAxis.Height - 1));
+            int row = Host.Location(yAxis).Top + (int)(0.5 * (yAxis.Height - 1));
             // The wave runs along 50, the level-0 alarm band lies along the screen's bottom, and
             // the indicator points at the latest value from the right edge.
-            Assert.Equal(Green, host.Pane.GetPixel(screen.Left + 30, row + 1));
-            Assert.Equal(Green, host.Pane.GetPixel(screen.Left + 30, screen.Bottom - 11));
-            Rectangle indicators = Location(host.TrendGraph.GetChild(typeof(IndicatorGroup)));
-            Assert.Equal(Green, host.Pane.GetPixel(indicators.Left + 4, row));
+            Assert.Equal(Host.WaveColor, host.Pane.GetPixel(screen.Left + 30, row + 1));
+            Assert.Equal(Host.WaveColor, host.Pane.GetPixel(screen.Left + 30, screen.Bottom - 11));
+            Rectangle indicators = Host.Location(host.TrendGraph.GetChild(typeof(IndicatorGroup)));
+            Assert.Equal(Host.WaveColor, host.Pane.GetPixel(indicators.Left + 4, row));
         }
 
         [Fact]
@@ -99,42 +89,12 @@ namespace MelviRix.Graph.Trend.Tests
             TrendAxis axis = host.TrendGraph.XAxis;
             host.TrendGraph.SetViewStartDataNo(0);
             host.Pane.Display();
-            // One second past the origin (09:30:00) is 100 columns in.
-            Rectangle rect = Location(axis);
-            Assert.True(HasText(host, "09:30:01", rect.Left + 100, rect.Top + 5));
+            Assert.True(host.Shows("09:30:01", 12, Color.White, Alignment.Center));
 
             axis.SetDispMode(TimeMode.Relative);
             host.Pane.Display();
-            Assert.True(HasText(host, "00:01", rect.Left + 100, rect.Top + 5));
-            Assert.False(HasText(host, "09:30:01", rect.Left + 100, rect.Top + 5));
-        }
-
-        /// <summary>
-        /// Whether the pane shows the text as the axis draws it, with its top at y and centred on x
-        /// or on a column next to it.
-        /// </summary>
-        private static bool HasText(Host host, string text, int x, int y)
-        {
-            const int width = 90, height = 18;
-            using (Bitmap expected = new Bitmap(width, height))
-            using (Graphics g = Graphics.FromImage(expected))
-            {
-                g.Clear(Color.Black);
-                DrawIF.DrawText(g, width / 2, 0, 12, text, PColor.White, Alignment.Center);
-                for (int left = x - width / 2 - 1; left <= x - width / 2 + 1; left++)
-                {
-                    bool same = true;
-                    for (int i = 0; i < width && same; i++)
-                    {
-                        for (int j = 0; j < height && same; j++)
-                        {
-                            same = expected.GetPixel(i, j) == host.Pane.GetPixel(left + i, y + j);
-                        }
-                    }
-                    if (same) return true;
-                }
-            }
-            return false;
+            Assert.True(host.Shows("00:01", 12, Color.White, Alignment.Center));
+            Assert.False(host.Shows("09:30:01", 12, Color.White, Alignment.Center));
         }
 
         [Fact]
@@ -142,7 +102,7 @@ namespace MelviRix.Graph.Trend.Tests
         {
             var host = new Host(Host.Ramp(2000));
             host.Feed(2000);
-            Rectangle screen = Location(host.TrendScreen);
+            Rectangle screen = Host.Location(host.TrendScreen);
             Point point = new Point(screen.Left + 100, screen.Top + 100);
 
             host.Pane.MouseDown(MouseButtons.Left, point, new PinchGesture());
@@ -164,7 +124,7 @@ namespace MelviRix.Graph.Trend.Tests
             host.TrendGraph.UpdateCursor(100, 200);
 
             // A right click away from both cursors moves cursor B to the clicked sample.
-            Rectangle screen = Location(host.TrendScreen);
+            Rectangle screen = Host.Location(host.TrendScreen);
             host.Pane.MouseDown(MouseButtons.Right, new Point(screen.Left + 300, screen.Top + 50));
             host.Pane.MouseUp(MouseButtons.Right, new Point(screen.Left + 300, screen.Top + 50));
             Assert.Equal(100, a);

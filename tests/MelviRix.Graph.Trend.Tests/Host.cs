@@ -1,8 +1,10 @@
 using System;
+using System.Drawing;
 using MelviRix.Data.Core;
 using MelviRix.Graph.Core;
 using MelviRix.Graph.Trend.Example;
 using MelviRix.Platform;
+using MelviRix.Platform.Drawer;
 using Xunit;
 
 // The graph is drawn from one thread, as in its host window, and its classes share static state.
@@ -16,6 +18,9 @@ namespace MelviRix.Graph.Trend.Tests
     /// </summary>
     class Host
     {
+        public static readonly Color WaveColor = Color.FromArgb(0, 128, 255);
+        public static readonly Color MarkColor = Color.FromArgb(0, 255, 0);
+
         public readonly WaveForm Form;
         public readonly GraphPane Pane;
         public readonly TrendGraph TrendGraph;
@@ -24,18 +29,18 @@ namespace MelviRix.Graph.Trend.Tests
         public readonly ArrayChannel Channel;
         public readonly Provider Provider = new Provider { Interval = 0.01, OriginTime = new DateTime(2026, 12, 13, 9, 30, 0) };
 
-        public Host(double[] values, byte[] alarms = null, int width = 800, int height = 400)
+        public Host(double[] values, byte[] alarms = null, WaveForm form = null)
         {
-            Form = new WaveForm();
+            Form = form ?? new WaveForm();
             Form.Create();
-            Pane = new GraphPane(width, height, Form);
+            Pane = new GraphPane(800, 400, Form);
             TrendGraph = (TrendGraph)Form.GetChild(typeof(TrendGraph));
             TrendScreen = (TrendScreen)TrendGraph.scroll;
             YAxisScreen = (YAxisScreen)Form.GetChild(typeof(YAxisGraph)).GetChild(typeof(YAxisScreen));
             Channel = new ArrayChannel(values, alarms ?? new byte[values.Length], Provider.Interval, new TagInfo { tagComment = "Flow", decimalPoint = 1, channelInfo = new ChannelInfo { no = 7, unit = "l" } });
             Form.Setup(Provider);
             Form.SetChannel(0, Channel);
-            Form.SetColor(0, new PColor(0, 255, 0));
+            Form.SetColor(0, new PColor(WaveColor.R, WaveColor.G, WaveColor.B));
             Form.SetVisible(0, true);
             YAxisScreen.SetMinMax(0, 0, 100);
             Pane.Display();
@@ -48,11 +53,97 @@ namespace MelviRix.Graph.Trend.Tests
             Form.UpdateData();
         }
 
+        /// <summary>Samples going up by one from 0 to 99, over and over.</summary>
         public static double[] Ramp(int count)
         {
             double[] values = new double[count];
             for (int i = 0; i < count; i++) values[i] = i % 100;
             return values;
+        }
+
+        public static Rectangle Location(GraphObj obj)
+        {
+            Rectangle rect = Rectangle.Empty;
+            obj.GetLocation(ref rect);
+            return rect;
+        }
+
+        /// <summary>The pane point of a data number and a value of slot 0, at one sample per column from the start.</summary>
+        public Point At(long dataNo, double value)
+        {
+            DataStatus status = DataStatus.Normal;
+            YAxis axis = Form.GetYAxis(0);
+            return new Point(Location(TrendScreen).Left + (int)dataNo, axis.GetY(value, ref status) + Location(axis).Top - axis.Y);
+        }
+
+        public void Drag(Point from, Point to, MouseButtons button = MouseButtons.Left)
+        {
+            Pane.MouseDown(button, from);
+            Pane.MouseMove(button, to);
+            Pane.MouseUp(button, to);
+        }
+
+        /// <summary>Whether the pane shows the text in the colour on black, as DrawIF draws it with that alignment.</summary>
+        public bool Shows(string text, int fontSize, Color color, Alignment alignment = Alignment.Default)
+        {
+            Size size = DrawIF.MeasureString(null, text, fontSize);
+            int[,] ink;
+            using (Bitmap expected = new Bitmap(size.Width + 2, size.Height + 2))
+            using (Graphics g = Graphics.FromImage(expected))
+            {
+                g.Clear(Color.Black);
+                int x = alignment == Alignment.Center ? expected.Width / 2 : alignment == Alignment.Right ? expected.Width - 1 : 0;
+                DrawIF.DrawText(g, x, 0, fontSize, text, new PColor(color.R, color.G, color.B), alignment);
+                ink = Ink(expected);
+            }
+            int[,] screen = new int[800, 400];
+            for (int i = 0; i < 800; i++)
+            {
+                for (int j = 0; j < 400; j++) screen[i, j] = Pane.GetPixel(i, j).ToArgb();
+            }
+            for (int left = 0; left + ink.GetLength(0) <= 800; left++)
+            {
+                for (int top = 0; top + ink.GetLength(1) <= 400; top++)
+                {
+                    if (Matches(screen, ink, left, top)) return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>The pixels of the smallest box around all that is not black.</summary>
+        private static int[,] Ink(Bitmap image)
+        {
+            int black = Color.Black.ToArgb(), left = image.Width, top = image.Height, right = -1, bottom = -1;
+            for (int i = 0; i < image.Width; i++)
+            {
+                for (int j = 0; j < image.Height; j++)
+                {
+                    if (image.GetPixel(i, j).ToArgb() == black) continue;
+                    left = Math.Min(left, i);
+                    right = Math.Max(right, i);
+                    top = Math.Min(top, j);
+                    bottom = Math.Max(bottom, j);
+                }
+            }
+            int[,] ink = new int[right - left + 1, bottom - top + 1];
+            for (int i = 0; i < ink.GetLength(0); i++)
+            {
+                for (int j = 0; j < ink.GetLength(1); j++) ink[i, j] = image.GetPixel(left + i, top + j).ToArgb();
+            }
+            return ink;
+        }
+
+        private static bool Matches(int[,] screen, int[,] ink, int left, int top)
+        {
+            for (int i = 0; i < ink.GetLength(0); i++)
+            {
+                for (int j = 0; j < ink.GetLength(1); j++)
+                {
+                    if (screen[left + i, top + j] != ink[i, j]) return false;
+                }
+            }
+            return true;
         }
     }
 }
