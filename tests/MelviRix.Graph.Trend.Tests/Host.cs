@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 using MelviRix.Data.Core;
 using MelviRix.Graph.Core;
 using MelviRix.Graph.Trend.Example;
@@ -27,10 +28,12 @@ namespace MelviRix.Graph.Trend.Tests
         public readonly TrendScreen TrendScreen;
         public readonly YAxisScreen YAxisScreen;
         public readonly ArrayChannel Channel;
+        private readonly double[] values;
         public readonly Provider Provider = new Provider { Interval = 0.01, OriginTime = new DateTime(2026, 12, 13, 9, 30, 0) };
 
         public Host(double[] values, byte[] alarms = null, WaveForm form = null)
         {
+            this.values = values;
             Form = form ?? new WaveForm();
             Form.Create();
             Pane = new GraphPane(800, 400, Form);
@@ -43,6 +46,18 @@ namespace MelviRix.Graph.Trend.Tests
             Form.SetColor(0, new PColor(WaveColor.R, WaveColor.G, WaveColor.B));
             Form.SetVisible(0, true);
             YAxisScreen.SetMinMax(0, 0, 100);
+            Pane.Display();
+        }
+
+        /// <summary>Shows a second channel of the same samples in the slot, on an axis of min..max.</summary>
+        public void AddSlot(int no, Color color, double min, double max)
+        {
+            var channel = new ArrayChannel(values, new byte[values.Length], Provider.Interval, new TagInfo());
+            channel.NextNo = Channel.NextNo;
+            Form.SetChannel(no, channel);
+            Form.SetColor(no, new PColor(color.R, color.G, color.B));
+            Form.SetVisible(no, true);
+            YAxisScreen.SetMinMax(no, min, max);
             Pane.Display();
         }
 
@@ -86,6 +101,23 @@ namespace MelviRix.Graph.Trend.Tests
         /// <summary>Whether the pane shows the text in the colour on black, as DrawIF draws it with that alignment.</summary>
         public bool Shows(string text, int fontSize, Color color, Alignment alignment = Alignment.Default)
         {
+            string path = Path.GetTempFileName();
+            try
+            {
+                Pane.SaveImage(path);
+                using (Bitmap image = new Bitmap(path))
+                {
+                    return Shows(image, text, fontSize, color, alignment);
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        public static bool Shows(Bitmap image, string text, int fontSize, Color color, Alignment alignment = Alignment.Default)
+        {
             Size size = DrawIF.MeasureString(null, text, fontSize);
             int[,] ink;
             using (Bitmap expected = new Bitmap(size.Width + 2, size.Height + 2))
@@ -96,14 +128,14 @@ namespace MelviRix.Graph.Trend.Tests
                 DrawIF.DrawText(g, x, 0, fontSize, text, new PColor(color.R, color.G, color.B), alignment);
                 ink = Ink(expected);
             }
-            int[,] screen = new int[800, 400];
-            for (int i = 0; i < 800; i++)
+            int[,] screen = new int[image.Width, image.Height];
+            for (int i = 0; i < image.Width; i++)
             {
-                for (int j = 0; j < 400; j++) screen[i, j] = Pane.GetPixel(i, j).ToArgb();
+                for (int j = 0; j < image.Height; j++) screen[i, j] = image.GetPixel(i, j).ToArgb();
             }
-            for (int left = 0; left + ink.GetLength(0) <= 800; left++)
+            for (int left = 0; left + ink.GetLength(0) <= image.Width; left++)
             {
-                for (int top = 0; top + ink.GetLength(1) <= 400; top++)
+                for (int top = 0; top + ink.GetLength(1) <= image.Height; top++)
                 {
                     if (Matches(screen, ink, left, top)) return true;
                 }
