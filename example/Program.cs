@@ -127,6 +127,8 @@ namespace MelviRix.Graph.Trend.Example
             yAxisScreen.SetMinMax(1, 0, 100);
             yAxisScreen.SetLabel(1, "Level");
             yAxisScreen.SetUnit(1, "%");
+            // Each wave gets its own band, so both scales share the panel's column.
+            yAxisScreen.SetYAxisZone(ZoneType.Auto);
             pane.Display();
 
             // The samples arrive in blocks, as from a recorder.

@@ -135,11 +135,12 @@ namespace MelviRix.Graph.Trend
 
         public override void ArrangePrivate()
         {
-            // The Y-axis panel is laid out first, so the width of all its columns is known. It is
-            // given that width, and never less than its minimum.
+            // The Y-axis panel is laid out first, so its columns are known. It is as wide as the
+            // active axis's column, kept between its minimum and the width of all its columns, and
+            // scrolled to that column.
             yAxisGraph.Height = Height;
             yAxisGraph.Arrange();
-            int panelWidth = Math.Max(yAxisGraph.GetMinWidth(), yAxisGraph.GetMaxWidth());
+            int panelWidth = Math.Max(yAxisGraph.GetMinWidth(), Math.Min(yAxisGraph.GetActiveAxisWidth(), yAxisGraph.GetMaxWidth()));
             int splitterWidth = XS(4);
 
             trendGraph.X = 0;
@@ -153,6 +154,7 @@ namespace MelviRix.Graph.Trend
             yAxisGraph.X = splitter.X + splitterWidth;
             yAxisGraph.Y = 0;
             yAxisGraph.Width = panelWidth;
+            yAxisGraph.ScrollToYAxis(GetActiveYAxisNo());
 
             // Both graphs start at the top, so the trend screen's top and height in the trend graph
             // place the scale zones over the waves.

@@ -825,7 +825,9 @@ namespace MelviRix.Graph.Trend
             for (int i = 0; i < gridNum; i++)
             {
                 double gridValue = grid * i + minGrid;
-                int pos = y + (int)DrawHelper.GetPositionFromMax(height, min, max, gridValue);
+                // Clamped to the short range before the cast, as in GetY, since a step as large as
+                // double.MaxValue puts the next value at an infinite distance.
+                int pos = y + (int)Math.Max(short.MinValue, Math.Min(short.MaxValue, DrawHelper.GetPositionFromMax(height, min, max, gridValue)));
 
                 // The label at the bottom value is raised, so it is not cut off at the bottom
                 // edge.

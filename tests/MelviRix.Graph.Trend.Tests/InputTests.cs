@@ -185,14 +185,16 @@ namespace MelviRix.Graph.Trend.Tests
         {
             var host = MakeHost();
             host.AddSlot(1, Color.FromArgb(255, 128, 0), 0, 1000);
+            host.YAxisScreen.SetYAxisZone(ZoneType.Auto);
+            host.Pane.Display();
             host.Pane.MouseDown(MouseButtons.Left, Centre(host.Form.GetYAxis(1)));
             host.Pane.MouseUp(MouseButtons.Left, Centre(host.Form.GetYAxis(1)));
             Assert.Equal(1, host.Form.GetActiveYAxisNo());
             Assert.Equal(1, host.TrendScreen.GetActiveNo());
 
             host.Pane.MouseDown(MouseButtons.Left, Centre(host.Form.GetYAxis(1)), new TapGesture());
-            Assert.Equal(ZoneType.Full, host.Form.GetYAxisZone());
-            Assert.False(host.Form.GetYAxis(1).Editable);
+            Assert.Equal(ZoneType.Free, host.Form.GetYAxisZone());
+            Assert.True(host.Form.GetYAxis(1).Editable);
         }
 
         [Fact]
