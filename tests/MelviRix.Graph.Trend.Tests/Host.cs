@@ -83,11 +83,11 @@ namespace MelviRix.Graph.Trend.Tests
             return rect;
         }
 
-        /// <summary>The pane point of a data number and a value of slot 0, at one sample per column from the start.</summary>
-        public Point At(long dataNo, double value)
+        /// <summary>The pane point of a data number and a value of a slot, at one sample per column from the start.</summary>
+        public Point At(long dataNo, double value, int slot = 0)
         {
             DataStatus status = DataStatus.Normal;
-            YAxis axis = Form.GetYAxis(0);
+            YAxis axis = Form.GetYAxis(slot);
             return new Point(Location(TrendScreen).Left + (int)dataNo, axis.GetY(value, ref status) + Location(axis).Top - axis.Y);
         }
 
