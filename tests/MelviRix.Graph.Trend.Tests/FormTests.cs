@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using MelviRix.Data.Core;
 using MelviRix.Graph.Core;
+using MelviRix.Graph.Core.UI;
 using MelviRix.Platform;
 using Xunit;
 
@@ -33,6 +34,17 @@ namespace MelviRix.Graph.Trend.Tests
             Assert.True(start < 2000 - host.TrendScreen.Width);
             host.Feed(3000);
             Assert.Equal(start, host.TrendGraph.GetViewStartDataNo());
+        }
+
+        [Fact]
+        public void SkWaveFormReportsScrollsOfItsOwnScrollbar()
+        {
+            var host = new Host(Host.Ramp(3000), form: new SkWaveForm());
+            host.Feed(3000);
+            Assert.IsType<SimpleHScrollbar>(host.TrendGraph.hScrollbar);
+            Rectangle bar = Host.Location(host.TrendGraph.hScrollbar);
+            host.Drag(new Point(bar.Right - 30, bar.Top + bar.Height / 2), new Point(bar.Right - 330, bar.Top + bar.Height / 2));
+            Assert.Equal(UpdateMode.Playback, host.Form.GetUpdateMode());
         }
 
         [Fact]

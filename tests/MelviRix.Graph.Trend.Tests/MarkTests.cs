@@ -27,14 +27,14 @@ namespace MelviRix.Graph.Trend.Tests
         {
             var host = new Host(Host.Ramp(2000));
             host.Feed(2000);
-            host.TrendGraph.AppendMark(new MarkData(1, MarkBase.MakeGroupPattern(0), 1500, "Mark;text=Start;time=0;lock=0"));
+            host.TrendGraph.AppendMark(new MarkData(1, MarkBase.MakeGroupPattern(0), 1500, "Mark;text=Start;time=1;lock=0"));
             MarkManager manager = (MarkManager)host.TrendGraph.GetChild(typeof(MarkManager));
-            Assert.Equal("Start", manager.GetMark(0).GetLabel());
+            Assert.Equal("Start\n15.00s", manager.GetMark(0).GetLabel());
 
             Rectangle screen = Host.Location(host.TrendScreen);
             host.TrendGraph.SetViewStartDataNo(1000);
             host.Pane.Display();
-            Assert.True(host.Shows("Start", 8, Host.MarkColor, Alignment.Center));
+            Assert.True(host.Shows("Start\n15.00s", 8, Host.MarkColor, Alignment.Center));
             Assert.Equal(Host.MarkColor, host.Pane.GetPixel(screen.Left + 500, screen.Top + 20));
 
             host.TrendGraph.SetDataPerLine(2);
@@ -44,6 +44,18 @@ namespace MelviRix.Graph.Trend.Tests
 
             host.TrendGraph.DeleteMark(1400, 1600);
             Assert.Null(manager.GetMark(0));
+        }
+
+        [Fact]
+        public void SetGroupShowsTheLineMarksOfThatGroup()
+        {
+            var host = MakeHost();
+            host.TrendGraph.AppendMark(new MarkData(1, MarkBase.MakeGroupPattern(2), 100, "A"));
+            host.TrendGraph.AppendMark(new MarkData(2, MarkBase.MakeGroupPattern(3), 200, "B"));
+            MarkManager manager = (MarkManager)host.TrendGraph.GetChild(typeof(MarkManager));
+            manager.GetMark(0).Visible = manager.GetMark(1).Visible = false;
+            manager.SetGroup(2);
+            Assert.Equal((true, false), (manager.GetMark(0).Visible, manager.GetMark(1).Visible));
         }
 
         [Fact]
