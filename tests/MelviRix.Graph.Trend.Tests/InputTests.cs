@@ -208,6 +208,8 @@ namespace MelviRix.Graph.Trend.Tests
             manager.ContextActivated += (sender, args) => menu = true;
             host.Pane.Display();
 
+            host.Pane.MouseMove(host.At(250, 50));
+            Assert.Equal(CursorType.UD, host.Pane.Cursor);
             host.Pane.MouseDoubleClick(MouseButtons.Left, host.At(250, 50));
             Click(host, host.At(250, 50), MouseButtons.Right);
             Assert.True(activated);
