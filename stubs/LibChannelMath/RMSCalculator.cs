@@ -12,17 +12,10 @@ namespace LibChannelMath
         {
             double sum = 0;
             int count = 0;
-            for (long no = no1; no <= no2; no++)
+            foreach (var (no, value) in Samples.Normal(channel, no1, no2))
             {
-                double value = 0;
-                DataStatus status = DataStatus.NG;
-                byte alarm = 0;
-                channel.GetData(no, ref value, ref status, ref alarm);
-                if (status == DataStatus.Normal)
-                {
-                    sum += value * value;
-                    count++;
-                }
+                sum += value * value;
+                count++;
             }
             return count > 0 ? Math.Sqrt(sum / count) : double.NaN;
         }

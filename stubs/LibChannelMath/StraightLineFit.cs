@@ -18,21 +18,14 @@ namespace LibChannelMath
             interval = channel.GetInterval();
             // Fitted against t = (no - no1) * interval, in seconds.
             double n = 0, sumT = 0, sumV = 0, sumTT = 0, sumTV = 0;
-            for (long no = no1; no <= no2; no++)
+            foreach (var (no, value) in Samples.Normal(channel, no1, no2))
             {
-                double value = 0;
-                DataStatus status = DataStatus.NG;
-                byte alarm = 0;
-                channel.GetData(no, ref value, ref status, ref alarm);
-                if (status == DataStatus.Normal)
-                {
-                    double t = (no - no1) * interval;
-                    n++;
-                    sumT += t;
-                    sumV += value;
-                    sumTT += t * t;
-                    sumTV += t * value;
-                }
+                double t = (no - no1) * interval;
+                n++;
+                sumT += t;
+                sumV += value;
+                sumTT += t * t;
+                sumTV += t * value;
             }
             double denominator = n * sumTT - sumT * sumT;
             if (n >= 2 && denominator != 0)
