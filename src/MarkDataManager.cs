@@ -133,7 +133,7 @@ namespace MelviRix.Graph.Trend
 				else
 				{  // 指定したグループ
 					long groupPattern = MarkBase.MakeGroupPattern(group);
-					if ((mk.Group & groupPattern) > 0 && mk.DataNo >= start && mk.DataNo <= end)
+					if ((mk.Group & groupPattern) != 0 && mk.DataNo >= start && mk.DataNo <= end)
 					{
 						tList.Add(mk);
 					}

@@ -63,7 +63,7 @@ namespace MelviRix.Graph.Trend
       Wave wave = this.GetWave();
       // The envelope is drawn only when the wave is visible, so a hidden wave leaves no labels and
       // an empty note-rectangle list from an earlier draw stays as it was.
-      if (wave.Visible)
+      if (wave != null && wave.Visible)
       {
         // Save DC state
         DrawIF.SaveState(dc);
@@ -415,7 +415,7 @@ namespace MelviRix.Graph.Trend
     {
       MarkPartType selType = MarkPartType.None;
 
-      if (this.GetWave().Visible)
+      if (this.GetWave()?.Visible == true)
       {
         Point scrollPoint = (this.GetParent(typeof(TrendGraph)) as TrendGraph).scroll.Transformation();
         Point pt = point;

@@ -842,6 +842,10 @@ namespace MelviRix.Graph.Trend
 		private MarkPartType IsCursorSelected(Point point)
 		{
 			MarkPartType selected = MarkPartType.None;
+			if (GetWave() == null)
+			{
+				return selected;
+			}
 
 			TrendGraph tg = (GetParent(typeof(TrendGraph)) as TrendGraph);
 			TrendScreen clip = (tg.scroll as TrendScreen);

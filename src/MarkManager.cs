@@ -289,7 +289,7 @@ namespace MelviRix.Graph.Trend
 				{
 					// Marks of the chosen group are shown, but marks outside it are never hidden
 					// here, so earlier visibility carries over.
-					if ((item.Group & pattern) > 0)
+					if ((item.Group & pattern) != 0)
 					{
 						item.Visible = true;
 					}

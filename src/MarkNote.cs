@@ -91,7 +91,7 @@ namespace MelviRix.Graph.Trend
 			Rectangle drawRect;
 			GetPosition(out point, out status, out drawRect);
 			// The callout is drawn only when its wave is visible and the data status is normal.
-			if (GetWave().Visible && status == 0)
+			if (GetWave()?.Visible == true && status == 0)
 			{
 				DrawIF.SaveState(dc);
 				Clip(dc);
@@ -292,7 +292,7 @@ namespace MelviRix.Graph.Trend
 			Rectangle drawRect;
 			GetPosition(out point, out status, out drawRect);
 			// The box layout matches DrawPrivate so hit tests work before the first draw.
-			if (GetWave().Visible && status == DataStatus.Normal)
+			if (GetWave()?.Visible == true && status == DataStatus.Normal)
 			{
 				int fsize = FontSize - 4;
 				string label = GetLabel();

@@ -62,7 +62,7 @@ namespace MelviRix.Graph.Trend
 		public override void DrawPrivate(object dc)
 		{
 			Wave wave = GetWave();
-			if (wave.Visible)
+			if (wave != null && wave.Visible)
 			{
 				DrawIF.SaveState(dc);
 				Clip(dc);
@@ -120,7 +120,7 @@ namespace MelviRix.Graph.Trend
 			string str = showText;
 			if (showDiff)
 			{
-				YAxis yAxis = GetWave().GetYAxis();
+				YAxis yAxis = GetWave()?.GetYAxis();
 				if (yAxis != null)
 				{
 					string unit = yAxis.GetUnit();
@@ -343,7 +343,7 @@ namespace MelviRix.Graph.Trend
 		{
 			MarkPartType type = MarkPartType.None;
 			Wave wave = this.GetWave();
-			if (wave.Visible)
+			if (wave != null && wave.Visible)
 			{
 				// マーク位置
 				TrendGraph parent = (GetParent(typeof(TrendGraph)) as TrendGraph);

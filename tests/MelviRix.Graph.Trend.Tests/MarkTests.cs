@@ -51,11 +51,29 @@ namespace MelviRix.Graph.Trend.Tests
         {
             var host = MakeHost();
             host.TrendGraph.AppendMark(new MarkData(1, MarkBase.MakeGroupPattern(2), 100, "A"));
-            host.TrendGraph.AppendMark(new MarkData(2, MarkBase.MakeGroupPattern(3), 200, "B"));
+            host.TrendGraph.AppendMark(new MarkData(2, MarkBase.MakeGroupPattern(63), 200, "B"));
             MarkManager manager = (MarkManager)host.TrendGraph.GetChild(typeof(MarkManager));
             manager.GetMark(0).Visible = manager.GetMark(1).Visible = false;
-            manager.SetGroup(2);
-            Assert.Equal((true, false), (manager.GetMark(0).Visible, manager.GetMark(1).Visible));
+            manager.SetGroup(63);
+            Assert.Equal((false, true), (manager.GetMark(0).Visible, manager.GetMark(1).Visible));
+        }
+
+        [Fact]
+        public void MarksWithNoWaveDrawNothingAndAPressStillPlacesTheCursor()
+        {
+            var host = MakeHost();
+            host.TrendGraph.AppendMarkNote(new MarkData(2, -1, 150, "Note;wave=zero"));
+            host.TrendGraph.AppendMarkVertical(new MarkData(4, -1, 200, "Vertical;wave=zero"));
+            host.TrendGraph.AppendMarkLVRT(new MarkData(6, -1, 250, "LVRT;wave=0;rated=fifty"));
+            var param = new MarkLVRTStatisticsParam { type = 2, timespan = 1, offsetY = 0.5 };
+            host.TrendGraph.AppendMarkLVRTStatistics(new MarkData(7, -1, 300, DataMarkHelper.MakeMarkLVRTStatisticsParam(DataHelper.NUM_WavePerGroup, 7, param)));
+            host.Pane.Display();
+
+            host.Pane.MouseDown(MouseButtons.Left, host.At(400, 50));
+            host.Pane.MouseUp(MouseButtons.Left, host.At(400, 50));
+            host.Pane.Display();
+            host.TrendGraph.GetCursor(out long a, out long b);
+            Assert.Equal((400L, 400L), (a, b));
         }
 
         [Fact]
@@ -274,8 +292,8 @@ namespace MelviRix.Graph.Trend.Tests
             var host = MakeHost();
             var store = new MarkDataManager();
             store.AppendMark(1, 0, 100, "Mark;text=A;time=0;lock=0");
-            store.AppendMark(2, 1, 200, "Mark;text=B;time=0;lock=1");
-            store.AppendMark(3, 1, 300, "Mark;text=C;time=0;lock=0");
+            store.AppendMark(2, 63, 200, "Mark;text=B;time=0;lock=1");
+            store.AppendMark(3, 63, 300, "Mark;text=C;time=0;lock=0");
             Assert.Equal(new[] { 1, 2 }, store.GetMark(50, 250).Select(m => m.MarkNo));
 
             // The record follows its mark on the graph when the mark is moved.
@@ -286,7 +304,7 @@ namespace MelviRix.Graph.Trend.Tests
             host.Drag(host.At(100, 50), host.At(120, 50));
             Assert.Equal(120, store.GetMark(1).DataNo);
 
-            store.DeleteMark(1, 0, 1000);
+            store.DeleteMark(63, 0, 1000);
             Assert.Equal(new[] { 1, 2 }, store.GetMark(0, 1000).Select(m => m.MarkNo));
             store.DeleteMark(-1, 0, 1000);
             Assert.Equal(new[] { 2 }, store.GetMark(0, 1000).Select(m => m.MarkNo));
