@@ -247,7 +247,7 @@ namespace MelviRix.Graph.Trend
                         || DataStatus.NoRecord == status
                         || DataStatus.NoConnect == status)
                     {
-                        before.Y = yAxis.GetY(data, ref status) + offset.Y + 1;
+                        before.Y = yAxis.GetY(data, ref status) + offset.Y;
                         if (DataStatus.Normal == status)
                         {
                             // とんちを効かせて、画面外にも表示可能に
@@ -301,10 +301,10 @@ namespace MelviRix.Graph.Trend
             }
             else
             {
-                int down = offset.Y + 1;
+                int down = offset.Y;
                 // The bar is drawn one pixel longer at the max end, going up on a normal axis and
                 // down on a reversed axis, so a flat column still shows a visible pixel.
-                int up = offset.Y + 1 + ((this.yAxis.axisMin < this.yAxis.axisMax) ? -1 : 1);
+                int up = offset.Y + ((this.yAxis.axisMin < this.yAxis.axisMax) ? -1 : 1);
                 DataStatus status = DataStatus.Normal;
                 int swidth = this.xAxis.GetVX(start, ref status);
                 int ewidth = this.xAxis.GetVX(end, ref status);
@@ -396,8 +396,8 @@ namespace MelviRix.Graph.Trend
                             // The upper edge is built at the front of the list and the lower edge
                             // at the back, so the list traces a closed band polygon around the
                             // curve.
-                            before.Y = yPos + offset.Y - lineWidth + 1;
-                            now.Y = yPos + offset.Y + lineWidth + 1;
+                            before.Y = yPos + offset.Y - lineWidth;
+                            now.Y = yPos + offset.Y + lineWidth;
 
                             // とんちを効かせて、画面外にも表示可能に
                             if (before.Y < -8192)
@@ -467,8 +467,8 @@ namespace MelviRix.Graph.Trend
             {
                 // Bars are widened by the half width on each side, with the sign following the
                 // axis direction as in the thin-line case, plus one extra pixel at the max end.
-                int down = offset.Y + 1 + ((this.yAxis.axisMin < this.yAxis.axisMax) ? lineWidth : -lineWidth);
-                int up = offset.Y + 1 + ((this.yAxis.axisMin < this.yAxis.axisMax) ? -(lineWidth + 1) : lineWidth + 1);
+                int down = offset.Y + ((this.yAxis.axisMin < this.yAxis.axisMax) ? lineWidth : -lineWidth);
+                int up = offset.Y + ((this.yAxis.axisMin < this.yAxis.axisMax) ? -(lineWidth + 1) : lineWidth + 1);
                 DataStatus status = DataStatus.Normal;
                 int swidth = this.xAxis.GetVX(start, ref status);
                 int ewidth = this.xAxis.GetVX(end, ref status);

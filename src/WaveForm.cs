@@ -63,6 +63,7 @@ namespace MelviRix.Graph.Trend
             markManager = new MarkManager(trendGraph);
             trendScreen = new TrendScreen(trendGraph);
             trendGraph.hScrollbar.ValueChanged += OnTrendScrolled;
+            trendGraph.scrollChanged += OnTrendScrolled;
             trendScreen.ZoomIn += (sender, args) => ZoomTime(true);
             trendScreen.ZoomOut += (sender, args) => ZoomTime(false);
 
@@ -277,7 +278,7 @@ namespace MelviRix.Graph.Trend
 
         #region Handlers
 
-        /// <summary>A scroll by the user leaves Realtime, so new data no longer moves the view.</summary>
+        /// <summary>A scroll by the user or to follow a cursor leaves Realtime, so new data no longer moves the view.</summary>
         protected void OnTrendScrolled(object sender, EventArgs args)
         {
             SetUpdateMode(UpdateMode.Playback);

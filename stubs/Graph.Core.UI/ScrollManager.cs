@@ -40,6 +40,13 @@ namespace MelviRix.Graph.Core.UI
             SetupScroll();
         }
 
+        /// <summary>Lays out the group and its children, then sets the scrollbar from the scroll's new content size.</summary>
+        public override void Arrange()
+        {
+            base.Arrange();
+            SetupScroll();
+        }
+
         /// <summary>Gives the scrollbar the scroll's content width, view width and position.</summary>
         public void SetupScroll()
         {

@@ -181,9 +181,10 @@ namespace MelviRix.Graph.Core
                 DrawIF.SaveState(dc);
                 DrawIF.Clip(dc, clip);
                 DrawPrivate(dc);
+                // Children draw inside this object's clip, as in a window's child area.
+                foreach (GraphObj child in children.ToArray()) child.Draw(dc);
                 DrawIF.RestoreState(dc);
             }
-            foreach (GraphObj child in children.ToArray()) child.Draw(dc);
         }
 
         public void Draw() { Draw(BackDC()); }

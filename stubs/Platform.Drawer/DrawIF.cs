@@ -153,7 +153,7 @@ namespace MelviRix.Platform.Drawer
             {
                 foreach (double value in GridValues(min, max, grid))
                 {
-                    int x = x0 + (int)DrawHelper.GetPositionFromMin(x1 - x0, min, max, value);
+                    int x = x0 + (int)Math.Round(DrawHelper.GetPositionFromMin(x1 - x0, min, max, value));
                     g.DrawLine(pen, x, y0, x, y1);
                 }
             }

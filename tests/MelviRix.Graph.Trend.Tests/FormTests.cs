@@ -67,10 +67,24 @@ namespace MelviRix.Graph.Trend.Tests
             int row = Host.Location(yAxis).Top + (int)(0.5 * (yAxis.Height - 1));
             // The wave runs along 50, the level-0 alarm band lies along the screen's bottom, and
             // the indicator points at the latest value from the right edge.
-            Assert.Equal(Host.WaveColor, host.Pane.GetPixel(screen.Left + 30, row + 1));
+            Assert.Equal(Host.WaveColor, host.Pane.GetPixel(screen.Left + 30, row));
             Assert.Equal(Host.WaveColor, host.Pane.GetPixel(screen.Left + 30, screen.Bottom - 11));
             Rectangle indicators = Host.Location(host.TrendGraph.GetChild(typeof(IndicatorGroup)));
             Assert.Equal(Host.WaveColor, host.Pane.GetPixel(indicators.Left + 4, row));
+        }
+
+        [Fact]
+        public void InRealtimeAWaveAtItsAxisMinimumAndTheWholeSecondsLandOnTheirRowAndColumn()
+        {
+            var host = new Host(new double[3100]);
+            host.Feed(2900);
+            for (long count = 2901; count <= 3100; count++) host.Feed(count);
+            Rectangle screen = Host.Location(host.TrendScreen);
+            Point zero = host.At(3000 - host.TrendGraph.GetViewStartDataNo(), 0);
+            Assert.Equal(screen.Bottom - 1, zero.Y);
+            Assert.Equal(Host.WaveColor, host.Pane.GetPixel(zero.X, zero.Y));
+            // 09:30:30 is sample 3000.
+            Assert.Equal(Color.FromArgb(255, 255, 255), host.Pane.GetPixel(zero.X, screen.Top + 10));
         }
 
         [Fact]
@@ -85,8 +99,11 @@ namespace MelviRix.Graph.Trend.Tests
             host.TrendGraph.SetViewStartDataNo(4000);
             Assert.Equal(4000, host.TrendGraph.GetViewStartDataNo());
 
-            host.TrendGraph.SetDataPerLine(-3);
-            Assert.Equal(width / 3 + 1, host.TrendGraph.GetViewDataNum());
+            host.TrendGraph.SetDataPerLine(-4);
+            Assert.Equal(width / 4 + 1, host.TrendGraph.GetViewDataNum());
+            host.TrendGraph.SetViewStartDataNo(1000);
+            host.TrendGraph.GetVPosition(out long x, out long y);
+            Assert.Equal(4000, x);
 
             host.TrendGraph.Reset();
             Assert.Equal(1, host.TrendGraph.GetDataPerLine());

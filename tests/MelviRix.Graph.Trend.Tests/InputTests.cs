@@ -55,6 +55,8 @@ namespace MelviRix.Graph.Trend.Tests
         public void CursorDraggedPastTheEdgeScrollsOnItsTimerUntilReleased()
         {
             var host = MakeHost(3000);
+            UpdateMode reported = UpdateMode.Realtime;
+            host.Form.UpdateModeChanged += mode => reported = mode;
             long start = host.TrendGraph.GetViewStartDataNo();
             Point inView = host.At(200, 50), outside = new Point(Host.Location(host.TrendScreen).Left - 40, inView.Y);
             Click(host, inView);
@@ -72,6 +74,7 @@ namespace MelviRix.Graph.Trend.Tests
             host.Pane.MouseUp(MouseButtons.Left, outside);
             host.Pane.Tick(50);
             Assert.Equal(twice, host.TrendGraph.GetViewStartDataNo());
+            Assert.Equal((UpdateMode.Playback, UpdateMode.Playback), (host.Form.GetUpdateMode(), reported));
         }
 
         [Fact]

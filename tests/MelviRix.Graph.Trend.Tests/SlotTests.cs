@@ -82,6 +82,12 @@ namespace MelviRix.Graph.Trend.Tests
             Rectangle panel = Host.Location(host.Form.GetChild(typeof(YAxisGraph)));
             Assert.InRange(Host.Location(second).Left, panel.Left, panel.Right);
             Assert.True(Host.Location(first).Right < panel.Left);
+            // The first scale, scrolled out of the panel, leaves nothing on the trend screen.
+            Rectangle hidden = Rectangle.Intersect(Host.Location(first), Host.Location(host.TrendScreen));
+            for (int i = hidden.Left; i < hidden.Right; i++)
+            {
+                for (int j = hidden.Top; j < hidden.Bottom; j++) Assert.NotEqual(Host.WaveColor, host.Pane.GetPixel(i, j));
+            }
         }
 
         [Fact]
