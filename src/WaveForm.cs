@@ -28,9 +28,9 @@ namespace MelviRix.Graph.Trend
 
         #region Events
 
-        public event UpdateModeChangedHander UpdateModeChanged;
-        public event CursorChangedHandler CursorChanged;
-        public event RangeChangedHandler RangeChanged;
+        public UpdateModeChangedHander UpdateModeChanged;
+        public CursorChangedHandler CursorChanged;
+        public RangeChangedHandler RangeChanged;
         #endregion
 
         /// <summary>
@@ -93,13 +93,19 @@ namespace MelviRix.Graph.Trend
             cursor.ValueChanged += (sender, args) =>
             {
                 cursor.GetCursorPos(out long cursorA, out long cursorB);
-                CursorChanged?.Invoke(cursorA, cursorB);
+                if (CursorChanged != null)
+                {
+                    CursorChanged(cursorA, cursorB);
+                }
             };
             TrendRange range = new TrendRange(trendScreen, 0, 0, 0, 0, xAxis);
             range.ValueChanged += (sender, args) =>
             {
                 range.GetRangePos(out long rangeA, out long rangeB);
-                RangeChanged?.Invoke(rangeA, rangeB);
+                if (RangeChanged != null)
+                {
+                    RangeChanged(rangeA, rangeB);
+                }
             };
             new MarkNoteManager(trendScreen);
             new MarkCursorManager(trendScreen);
@@ -243,7 +249,10 @@ namespace MelviRix.Graph.Trend
             if (mode != updateMode)
             {
                 updateMode = mode;
-                UpdateModeChanged?.Invoke(mode);
+                if (UpdateModeChanged != null)
+                {
+                    UpdateModeChanged(mode);
+                }
             }
         }
         #endregion

@@ -98,10 +98,6 @@ namespace MelviRix.Graph.Core.UI
                 ValueChanged?.Invoke(this, EventArgs.Empty);
             }
         }
-
-        public override void MouseUp(MouseButtons button, Point point, Gesture gesture = null)
-        {
-        }
     }
 
     public class SimpleHScrollbar : HScrollbar

@@ -93,14 +93,20 @@ namespace MelviRix.Graph.Trend.Tests
             var host = new Host(Host.Ramp(10000));
             host.Feed(10000);
             int width = host.TrendScreen.Width;
+            TrendAxis axis = host.TrendGraph.XAxis;
+            DataStatus status = DataStatus.Normal;
 
             host.TrendGraph.SetDataPerLine(4);
             Assert.Equal(width * 4, host.TrendGraph.GetViewDataNum());
+            Assert.Equal(250, axis.GetVX(1000, ref status));
+            Assert.Equal(1000, axis.GetDataNo(250));
             host.TrendGraph.SetViewStartDataNo(4000);
             Assert.Equal(4000, host.TrendGraph.GetViewStartDataNo());
 
             host.TrendGraph.SetDataPerLine(-4);
             Assert.Equal(width / 4 + 1, host.TrendGraph.GetViewDataNum());
+            Assert.Equal(400, axis.GetVX(100, ref status));
+            Assert.Equal(100, axis.GetDataNo(400));
             host.TrendGraph.SetViewStartDataNo(1000);
             host.TrendGraph.GetVPosition(out long x, out long y);
             Assert.Equal(4000, x);

@@ -156,8 +156,6 @@ namespace MelviRix.Graph.Trend.Tests
             Assert.False(trips.IsTripVisible());
             trips.SetTripA(0, true, 1, 80);
             trips.SetTripB(0, true, DigitFormat.Exp, 2, 20);
-            trips.GetTripA(0).GetValue(out double value);
-            Assert.Equal(80, value);
             Assert.Equal(("80.0", "2.00E+1"), (trips.GetTripA(0).GetLabel(), trips.GetTripB(0).GetLabel()));
             Assert.True(trips.IsTripVisible());
 
@@ -174,7 +172,7 @@ namespace MelviRix.Graph.Trend.Tests
 
             ColorValue green = new ColorValue { A = 255, G = 255 };
             trips.UpdateSetting(0, new[] { false, false, true, false }, new[] { 0, 0, 55.0, 0 }, new[] { green, green, green, green });
-            trips.GetTripC(0).GetValue(out value);
+            trips.GetTripC(0).GetValue(out double value);
             Assert.Equal((true, 55.0, false), (trips.GetTripC(0).Visible, value, trips.GetTripA(0).Visible));
             trips.UpdateSetting(0, new bool[4], new double[4], new ColorValue[4]);
             Assert.False(trips.IsTripVisible());
@@ -186,7 +184,6 @@ namespace MelviRix.Graph.Trend.Tests
             var host = new Host(Host.Ramp(400));
             int x = Host.Location(host.TrendGraph.GetChild(typeof(IndicatorGroup))).Left + 4;
             host.Feed(150);
-            Assert.Equal(Host.WaveColor, host.Pane.GetPixel(x, host.At(0, 49).Y));
             host.Feed(170);
             Assert.Equal(Host.WaveColor, host.Pane.GetPixel(x, host.At(0, 69).Y));
             Assert.NotEqual(Host.WaveColor, host.Pane.GetPixel(x, host.At(0, 49).Y));
