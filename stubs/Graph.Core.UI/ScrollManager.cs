@@ -37,7 +37,6 @@ namespace MelviRix.Graph.Core.UI
                 scroll.Y = 0;
                 scroll.SetSize(Width, Height - barHeight);
             }
-            SetupScroll();
         }
 
         /// <summary>Lays out the group and its children, then sets the scrollbar from the scroll's new content size.</summary>
