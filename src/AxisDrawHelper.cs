@@ -529,9 +529,7 @@ namespace MelviRix.Graph.Trend {
 					} else if (hour > 0) {
 						str = string.Format("{0:00}:{1:00}:{2:00.0}", hour, min, sec);
 					} else {
-						// Below an hour the positive form keeps three decimals while the negative
-						// form below keeps one.
-						str = string.Format("{0:00}:{1:00.000}", min, sec);
+						str = string.Format("{0:00}:{1:00.0}", min, sec);
 					}
 				} else {
 					if (day > 0) {

@@ -445,9 +445,12 @@ namespace MelviRix.Graph.Trend
 		{
 			rcNotes[waveNo] = rc;
 			
-			var axis = (GetParent(typeof(TrendGraph)) as TrendGraph).XAxis;
+			var graph = GetParent(typeof(TrendGraph)) as TrendGraph;
+			var axis = graph.XAxis;
+			Point origin = Point.Empty;
+			graph.scroll.GetOrigin(ref origin);
 			DataStatus statCenter = 0;
-			var center = axis.GetX(dataNo, ref statCenter);
+			var center = axis.GetX(dataNo, ref statCenter) + origin.X;
 			var min = center;
 			var max = center;
 			if (min > rc.Left) {

@@ -103,8 +103,7 @@ namespace MelviRix.Graph.Trend
 						// Equal pad numbers mean the labels have not been laid out yet, so the
 						// mark is drawn anyway to get its label extents.
 						if (mark.RightPadDataNo == mark.LeftPadDataNo || 
-						    ((mark.RightPadDataNo >= start && mark.RightPadDataNo <= end) || 
-						     (mark.LeftPadDataNo >= start && mark.LeftPadDataNo <= end) || 
+						    ((mark.RightPadDataNo >= start && mark.LeftPadDataNo <= end) || 
 						     (mark.DataNo >= start && mark.DataNo <= end))) {
 							mark.Draw(dc);
 						}
@@ -130,7 +129,7 @@ namespace MelviRix.Graph.Trend
 				foreach (MarkChannel mark in children) {
 					// IsPtInMark also records which part was hit on the mark. SelectedMark keeps
 					// its old value when nothing is hit.
-					if (mark.IsPtInMark(point)) {
+					if (mark.CheckMode(visible, enable) && mark.IsPtInMark(point)) {
 						SelectedMark = mark;
 						ret = true;
 						break;

@@ -327,7 +327,7 @@ namespace MelviRix.Graph.Trend
 		// マウスボタンアップイベント
 		public override void MouseUp(MouseButtons button, Point point, Gesture gesture = null)
 		{
-			// Any drag state is cleared on every release, unlike MarkVertical.
+			// Any drag state is cleared on every release.
 			this.moveType = MarkPartType.None;
 
 			if (this.positionChanged)

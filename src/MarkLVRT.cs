@@ -428,6 +428,7 @@ namespace MelviRix.Graph.Trend
         // as a Region hit and can start a drag.
         if (region != null && region.IsVisible(pt))
           selType = MarkPartType.Region;
+        region?.Dispose();
 
         if (selType == MarkPartType.None)
         {
@@ -457,6 +458,7 @@ namespace MelviRix.Graph.Trend
         System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath();
         path.AddPolygon(region);
         regionHandle = new Region(path);
+        path.Dispose();
       }
       return regionHandle;
     }

@@ -354,11 +354,11 @@ namespace MelviRix.Graph.Trend
 				}
 				else if (moveType == MarkPartType.Horizon && point != preMousePos)
 				{
-					Rectangle rect = new Rectangle();
-					((GetParent(typeof(TrendGraph)) as TrendGraph).scroll as TrendScreen).GetLocation(ref rect);
-					// The mouse delta is a fraction of the screen height, then held in [0.01,
+					int top, bottom;
+					GetYZonePosition(out top, out bottom);
+					// The mouse delta is a fraction of the zone height, then held in [0.01,
 					// 0.95], so the horizontal line stays inside the wave zone.
-					this.OffsetY += (point.Y - preMousePos.Y) * 1.0 / rect.Height;
+					this.OffsetY += (point.Y - preMousePos.Y) * 1.0 / (bottom - top);
 					if (OffsetY < 0.01)
 					{
 						OffsetY = 0.01;
@@ -519,8 +519,7 @@ namespace MelviRix.Graph.Trend
 		{
 			TrendGraph tg = (GetParent(typeof(TrendGraph)) as TrendGraph);
 			TrendAxis taxis = tg.XAxis;
-			DataStatus status = DataStatus.NORMAL;
-			int xa = taxis.GetX(this.CursorA, ref status);
+			int xa = GetPosition(this.CursorA);
 
 			// The pad range widens the cursor span to the note and the value label, so
 			// IsDataNoRangeOverlapped also matches when only these extend into a range.
@@ -787,7 +786,7 @@ namespace MelviRix.Graph.Trend
 			// The fit counts as usable only when the rate is finite and not NaN and the start
 			// value is finite; when it is not, UpdateBufferResult computes the average so the draw
 			// path can show a flat line.
-			bool success = !double.IsInfinity(changeRate) && !double.IsNaN(changeRate) && !double.IsInfinity(startValue) && !double.IsInfinity(startValue);
+			bool success = !double.IsInfinity(changeRate) && !double.IsNaN(changeRate) && !double.IsInfinity(startValue) && !double.IsNaN(startValue);
 
 			double dt1Value = 0;
 			double dt2Value = 0;

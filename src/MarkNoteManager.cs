@@ -164,11 +164,9 @@ namespace MelviRix.Graph.Trend
                     if (child.Visible)
                     {
                         // A mark whose two pad numbers are equal is always drawn; otherwise it is
-                        // drawn when either pad or its own data number falls inside the visible
-                        // range.
+                        // drawn when its pad range or its own data number meets the visible range.
                         if (child.RightPadDataNo == child.LeftPadDataNo ||
-                            (child.RightPadDataNo >= start && child.RightPadDataNo <= end) ||
-                            (child.LeftPadDataNo >= start && child.LeftPadDataNo <= end) ||
+                            (child.RightPadDataNo >= start && child.LeftPadDataNo <= end) ||
                             (child.DataNo >= start && child.DataNo <= end))
                         {
                             child.Draw(dc);
@@ -204,11 +202,11 @@ namespace MelviRix.Graph.Trend
 
             if (this.children != null)
             {
-                // The first mark that hits wins. SelectedMark is never cleared on a miss, so it
-                // keeps the last hit.
+                // The first mark that the mode allows and that hits wins. SelectedMark is never
+                // cleared on a miss, so it keeps the last hit.
                 foreach (MarkNote child in children)
                 {
-                    if (child.IsPtInNote(point))
+                    if (child.CheckMode(visible, enable) && child.IsPtInNote(point))
                     {
                         this.SelectedMark = child;
                         act = true;

@@ -239,14 +239,12 @@ namespace MelviRix.Graph.Trend
 		public override void MouseUp(MouseButtons button, Point point, Gesture gesture = null)
 		{
 			// After a drag, the mark parameters are saved and no context menu is raised, even for
-			// a right button release.
+			// a right button release. The dashed guide line ends with every release.
+			this.moveType = MarkPartType.None;
 			if (positionChanged)
 			{
 				this.positionChanged = false;
 				this.SetMark(this.dataNo, DataMarkHelper.MakeMarkVerticalParam(this.waveNo, this.yMin, this.yMax, this.showText, this.showDiff));
-				// moveType is reset only on this path, so the dashed guide line stays until a
-				// changed drag ends.
-				this.moveType = MarkPartType.None;
 
 				GraphObj graph = (this.GetParent(typeof(TrendGraph)) as TrendGraph);
 				graph.Draw();

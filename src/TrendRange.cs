@@ -146,6 +146,7 @@ namespace MelviRix.Graph.Trend
 					long newRange2 = this.GetDataNo(point.X);
 					this.UpdateRangeB(ref this.rangeA, ref this.rangeB, newRange2);
 				}
+				this.moveRange = TrendRange.MoveRangeType.None;
 				this.DrawPrivate(obj);
 				this.Flush(obj2, obj);
 				DrawIF.RestoreState(obj);

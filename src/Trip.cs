@@ -53,8 +53,8 @@ namespace MelviRix.Graph.Trend
         protected int activeYAxisPosition;
 
         /// <summary>
-        /// May be null; IsSelected treats a null axis as matching any position, while DrawTrip,
-        /// GetPosition and MouseMove dereference it.
+        /// May be null; a marker with no axis is neither drawn nor selected, while GetPosition
+        /// and MouseMove dereference it.
         /// </summary>
         public YAxis Axis
         {
@@ -104,10 +104,10 @@ namespace MelviRix.Graph.Trend
         public override bool IsSelected(System.Drawing.Point point, bool visible, bool enable)
         {
             var ret = false;
-            // A marker belonging to the axis on the other side is never selectable, so only
-            // markers of the shown axis can be grabbed.
-            if (this.axis == null
-                || this.axis.position == activeYAxisPosition)
+            // A marker with no axis, or belonging to the axis on the other side, is never
+            // selectable, so only markers of the shown axis can be grabbed.
+            if (this.axis != null
+                && this.axis.position == activeYAxisPosition)
             {
                 System.Drawing.Point pos;
                 DataStatus dataStatus;
@@ -284,7 +284,7 @@ namespace MelviRix.Graph.Trend
         protected virtual void DrawTrip(object dc, PColor color)
         {
             // Y軸表示中でないなら抜ける
-            if (!this.Visible || !this.axis.Visible)
+            if (!this.Visible || this.axis == null || !this.axis.Visible)
             {
                 return;
             }

@@ -146,7 +146,7 @@ namespace MelviRix.Graph.Trend
                 {
                     continue;
                 }
-                // Unlike IsSelected, a line without an axis is skipped here.
+                // As in IsSelected, a line without an axis is skipped.
                 if (null == tripLine.Axis || tripLine.Axis.position != this.activeYAxisPosition)
                 {
                     continue;

@@ -585,7 +585,7 @@ namespace MelviRix.Graph.Trend
                     columnNum += floatPointLength + 1;
                 }
 
-                if (dataMin < 0 || dataMax < 0)
+                if (axisMin < 0 || axisMax < 0)
                     columnNum++;
 
                 format = string.Format("{{0,{0}:F{1}}}", columnNum, floatPointLength);

@@ -39,7 +39,7 @@ namespace MelviRix.Graph.Trend
             {
                 //Fill graph background
 
-                DrawIF.FillShadowedRect(dc, rect, borderWidth, color, cbRight, cbRight);
+                DrawIF.FillShadowedRect(dc, rect, borderWidth, color, cbLeft, cbRight);
             }
         }
         #endregion

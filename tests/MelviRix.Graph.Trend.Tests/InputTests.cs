@@ -138,6 +138,8 @@ namespace MelviRix.Graph.Trend.Tests
             var host = MakeHost();
             TripManager trips = (TripManager)host.TrendGraph.GetChild(typeof(TripManager));
             trips.SetTripB(0, true, 1, 50);
+            trips.SetTripD(0, true, 1, 30);
+            trips.GetTripD(0).SetYAxis(null);
             host.Pane.Display();
             Trip moved = null;
             foreach (GraphObj child in trips.children) child.ValueChanged += (sender, args) => moved = (Trip)sender;

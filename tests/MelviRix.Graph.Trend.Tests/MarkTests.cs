@@ -77,6 +77,24 @@ namespace MelviRix.Graph.Trend.Tests
         }
 
         [Fact]
+        public void APressOnTheLabelOfAHiddenNoteOrChannelMarkPlacesTheCursor()
+        {
+            var host = MakeHost();
+            host.TrendGraph.AppendMarkNote(new MarkData(2, -1, 150, DataMarkHelper.MakeMarkNoteParam(0, 20, -30, "Hi", true, true, true, false)));
+            host.TrendGraph.AppendMarkChannel(new MarkData(5, -1, 350, DataMarkHelper.MakeMarkChannelParam(new List<int> { 30 }, new List<int> { -40 }, true, true, false)));
+            host.Pane.Display();
+            Child<MarkNoteManager>(host).GetMark(0).Visible = Child<MarkChannelManager>(host).GetMark(0).Visible = false;
+            Point note = host.At(150, 50), channel = host.At(350, 50);
+            foreach (Point label in new[] { new Point(note.X + 30, note.Y - 20), new Point(channel.X + 32, channel.Y - 38) })
+            {
+                host.Pane.MouseDown(MouseButtons.Left, label);
+                host.Pane.MouseUp(MouseButtons.Left, label);
+                host.TrendGraph.GetCursor(out long a, out long b);
+                Assert.Equal((label.X - host.At(0, 0).X, label.X - host.At(0, 0).X), (a, b));
+            }
+        }
+
+        [Fact]
         public void NoteMarkShowsTextChannelAndValueAndIsDeleted()
         {
             var host = MakeHost();
@@ -126,13 +144,27 @@ namespace MelviRix.Graph.Trend.Tests
         [Fact]
         public void ChannelMarkLabelsEachShownWaveAndIsDeleted()
         {
-            var host = MakeHost();
-            host.TrendGraph.AppendMarkChannel(new MarkData(5, -1, 250, DataMarkHelper.MakeMarkChannelParam(new List<int> { 30 }, new List<int> { -40 }, true, true, false)));
+            var host = MakeHost(Enumerable.Repeat(50.0, 500).ToArray());
+            host.TrendGraph.AppendMarkChannel(new MarkData(5, -1, 250, DataMarkHelper.MakeMarkChannelParam(new List<int> { 250 }, new List<int> { -40 }, true, true, false)));
             MarkChannel mark = Child<MarkChannelManager>(host).GetMark(0);
             host.Pane.Display();
             Assert.True(host.Shows("CH007 Flow", DrawSetting.fontBigSize - 4, Host.WaveColor));
             Point anchor = host.At(250, 50);
-            Assert.True(mark.IsPtInMark(new Point(anchor.X + 32, anchor.Y - 38)));
+            Assert.True(mark.IsPtInMark(new Point(anchor.X + 252, anchor.Y - 38)));
+
+            // On a screen narrower than the label's reach, the mark left of the view still draws
+            // the arrow to its label.
+            host.Form.Width = 300;
+            host.Pane.Display();
+            host.TrendGraph.SetViewStartDataNo(260);
+            host.Pane.Display();
+            Rectangle screen = Host.Location(host.TrendScreen);
+            int arrow = 0;
+            for (int x = screen.Left; x < screen.Right; x++)
+            {
+                for (int y = screen.Top; y < anchor.Y - 2; y++) arrow += host.Pane.GetPixel(x, y) == Host.WaveColor ? 1 : 0;
+            }
+            Assert.True(arrow > 100);
 
             host.TrendGraph.DeleteMarkChannel(200, 300);
             Assert.Null(Child<MarkChannelManager>(host).GetMark(0));
@@ -186,6 +218,16 @@ namespace MelviRix.Graph.Trend.Tests
             Assert.True(host.Shows("avg: 10.00l", 8, color));
             Assert.True(host.Shows("10.00l/s\r\n400.00ms", 8, color));
             Assert.True(host.Shows("rms: 30.00l", 8, color));
+
+            // With the form right of the pane's edge, the last mark still draws when scrolled to.
+            host.Form.X = 100;
+            host.Form.Width = 400;
+            host.Pane.Display();
+            host.TrendGraph.SetViewStartDataNo(100);
+            host.Pane.Display();
+            host.Pane.Display();
+            Rectangle screen = Host.Location(host.TrendScreen);
+            Assert.Equal(color, host.Pane.GetPixel(screen.Left + 260, screen.Top + screen.Height / 2));
 
             host.TrendGraph.DeleteMarkLVRTStatistics(0, 1000);
             Assert.Null(Child<MarkLVRTStatisticsManager>(host).GetMark(0));
