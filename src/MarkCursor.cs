@@ -372,10 +372,9 @@ namespace MelviRix.Graph.Trend
 			this.rcNote = rc;
 
 			TrendAxis axis = (this.GetParent(typeof(TrendGraph)) as TrendGraph).XAxis;
-			DataStatus addInf = DataStatus.Normal;
-			int startx = axis.GetX(this.dataNo, ref addInf);
+			int startx = this.GetPosition(this.dataNo);
 
-			int endx = axis.GetX(this.cursorB, ref addInf);
+			int endx = this.GetPosition(this.cursorB);
 			if (endx < rc.Right)
 			{
 				endx = rc.Right;

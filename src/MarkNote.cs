@@ -429,11 +429,14 @@ namespace MelviRix.Graph.Trend
 		protected virtual void UpdateNoteRect(Rectangle rc)
 		{
 			this.rcNote = rc;
-			TrendAxis xAxis = (GetParent(typeof(TrendGraph)) as TrendGraph).XAxis;
+			TrendGraph graph = GetParent(typeof(TrendGraph)) as TrendGraph;
+			TrendAxis xAxis = graph.XAxis;
 			DataStatus status = DataStatus.Normal;
-			// The box edges are compared with the axis X of the anchor to find how far the callout
+			Point origin = Point.Empty;
+			graph.scroll.GetOrigin(ref origin);
+			// The box edges are compared with the pane X of the anchor to find how far the callout
 			// reaches on each side.
-			int base2 = xAxis.GetX(this.dataNo, ref status);
+			int base2 = xAxis.GetX(this.dataNo, ref status) + origin.X;
 			int baseLeft = base2, baseRight = base2;
 			if (baseLeft > rc.Left)
 			{

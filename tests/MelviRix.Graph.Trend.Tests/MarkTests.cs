@@ -22,6 +22,20 @@ namespace MelviRix.Graph.Trend.Tests
             return host.TrendScreen.GetChild(typeof(T)) as T;
         }
 
+        /// <summary>
+        /// Places the form 200 pixels right of the pane's edge, 400 wide, views from the data
+        /// number on and draws twice, so the second draw follows the pads the first laid out.
+        /// </summary>
+        private static void ShowRightOfTheEdgeFrom(Host host, long dataNo)
+        {
+            host.Form.X = 200;
+            host.Form.Width = 400;
+            host.Pane.Display();
+            host.TrendGraph.SetViewStartDataNo(dataNo);
+            host.Pane.Display();
+            host.Pane.Display();
+        }
+
         [Fact]
         public void LineMarkDrawsItsTagAndLineFollowsTheViewAndIsDeleted()
         {
@@ -98,13 +112,17 @@ namespace MelviRix.Graph.Trend.Tests
         public void NoteMarkShowsTextChannelAndValueAndIsDeleted()
         {
             var host = MakeHost();
-            host.TrendGraph.AppendMarkNote(new MarkData(2, -1, 150, DataMarkHelper.MakeMarkNoteParam(0, 20, -30, "Hi", true, true, true, false)));
+            host.TrendGraph.AppendMarkNote(new MarkData(2, -1, 450, DataMarkHelper.MakeMarkNoteParam(0, -120, 30, "Hi", true, true, true, false)));
             MarkNote note = Child<MarkNoteManager>(host).GetMark(0);
             Assert.Equal("Hi\nCH007 Flow 50.0l", note.GetLabel());
             host.Pane.Display();
             Assert.True(host.Shows(note.GetLabel(), 8, Host.MarkColor));
 
-            host.TrendGraph.DeleteMarkNote(100, 200);
+            // With the form right of the pane's edge, the label stays while its anchor is past the view.
+            ShowRightOfTheEdgeFrom(host, 170);
+            Assert.True(host.Shows(note.GetLabel(), 8, Host.MarkColor));
+
+            host.TrendGraph.DeleteMarkNote(400, 500);
             Assert.Null(Child<MarkNoteManager>(host).GetMark(0));
         }
 
@@ -220,12 +238,7 @@ namespace MelviRix.Graph.Trend.Tests
             Assert.True(host.Shows("rms: 30.00l", 8, color));
 
             // With the form right of the pane's edge, the last mark still draws when scrolled to.
-            host.Form.X = 100;
-            host.Form.Width = 400;
-            host.Pane.Display();
-            host.TrendGraph.SetViewStartDataNo(100);
-            host.Pane.Display();
-            host.Pane.Display();
+            ShowRightOfTheEdgeFrom(host, 100);
             Rectangle screen = Host.Location(host.TrendScreen);
             Assert.Equal(color, host.Pane.GetPixel(screen.Left + 260, screen.Top + screen.Height / 2));
 
