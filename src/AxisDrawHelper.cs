@@ -50,7 +50,7 @@ namespace MelviRix.Graph.Trend {
 				// value 12.5 gives seconds 12 plus 0.5 = 12.5.
 				double dSec = pt.Second + value - Math.Floor(value);
 				string str = string.Format("{0:00}:{1:00}:{2:00.0}", pt.Hour, pt.Minute, dSec);
-				DrawIF.DrawText(dc, tx, y, fontSize, str, color, Alignment.CENTER, null);
+				DrawIF.DrawText(dc, tx, y, fontSize, str, color, Alignment.Center, null);
 			}
 		}
 
@@ -88,7 +88,7 @@ namespace MelviRix.Graph.Trend {
 				// Shows only the sub-second part in milliseconds: value 3.25 gives "250.000".
 				double dSec = (value - Math.Floor(value)) * 1000.0;
 				string str = string.Format("{0:0.000}", dSec);
-				DrawIF.DrawText(dc, tx, y, fontSize, str, color, Alignment.CENTER, null);
+				DrawIF.DrawText(dc, tx, y, fontSize, str, color, Alignment.Center, null);
 			}
 		}
 
@@ -125,7 +125,7 @@ namespace MelviRix.Graph.Trend {
 				}
 				double dSec = pt.Second + value - Math.Floor(value);
 				string str = string.Format("{0:00.000}", dSec);
-				DrawIF.DrawText(dc, tx, y, fontSize, str, color, Alignment.CENTER, null);
+				DrawIF.DrawText(dc, tx, y, fontSize, str, color, Alignment.Center, null);
 			}
 		}
 
@@ -164,11 +164,11 @@ namespace MelviRix.Graph.Trend {
 					continue;
 				}
 				string str = string.Format("{0:00}:{1:00}:{2:00}", pt.Hour, pt.Minute, pt.Second);
-				System.Drawing.Size size = DrawIF.MeasureString(dc, str, fontSize, FontStyle.NORMAL, null);
+				System.Drawing.Size size = DrawIF.MeasureString(dc, str, fontSize, FontStyle.Regular, null);
 				if (size.Width < itemWidth) {
-					DrawIF.DrawText(dc, tx, y, fontSize, str, color, Alignment.CENTER, null);
+					DrawIF.DrawText(dc, tx, y, fontSize, str, color, Alignment.Center, null);
 				} else {
-					DrawIF.DrawSuitableText(dc, new System.Drawing.Rectangle(tx - (int)itemWidth / 2, y, (int)itemWidth, size.Height), str, color, Alignment.CENTER, FontStyle.NORMAL, null);
+					DrawIF.DrawSuitableText(dc, new System.Drawing.Rectangle(tx - (int)itemWidth / 2, y, (int)itemWidth, size.Height), str, color, Alignment.Center, FontStyle.Regular, null);
 				}
 			}
 		}
@@ -212,11 +212,11 @@ namespace MelviRix.Graph.Trend {
 				string timeStr = string.Format("{0:00}:{1:00}", pt.Hour, pt.Minute);
 
 				string valueStr = dateStr + " " + timeStr;
-				System.Drawing.Size size = DrawIF.MeasureString(dc, valueStr, fontSize, FontStyle.NORMAL, null);
+				System.Drawing.Size size = DrawIF.MeasureString(dc, valueStr, fontSize, FontStyle.Regular, null);
 				if (size.Width < itemWidth) {
-					DrawIF.DrawText(dc, tx, y, fontSize, valueStr, color, Alignment.CENTER, null);
+					DrawIF.DrawText(dc, tx, y, fontSize, valueStr, color, Alignment.Center, null);
 				} else {
-					DrawIF.DrawSuitableText(dc, new System.Drawing.Rectangle(tx - (int)itemWidth / 2, y, (int)itemWidth, size.Height), valueStr, color, Alignment.CENTER, FontStyle.NORMAL, null);
+					DrawIF.DrawSuitableText(dc, new System.Drawing.Rectangle(tx - (int)itemWidth / 2, y, (int)itemWidth, size.Height), valueStr, color, Alignment.Center, FontStyle.Regular, null);
 				}
 			}
 		}
@@ -256,7 +256,7 @@ namespace MelviRix.Graph.Trend {
 				}
 				string str;
 				MakeDateString(DateDispType.YEARMONTHDAY, pt, out str);
-				DrawIF.DrawText(dc, tx, y, fontSize, str, color, Alignment.CENTER, null);
+				DrawIF.DrawText(dc, tx, y, fontSize, str, color, Alignment.Center, null);
 			}
 		}
 
@@ -276,7 +276,7 @@ namespace MelviRix.Graph.Trend {
 			}
 			string timeStr;
 			MakeDateString(DateDispType.YEARMONTHDAY, time, out timeStr);
-			System.Drawing.Size timeSize = DrawIF.MeasureString(dc, timeStr, fontSize, FontStyle.NORMAL, null);
+			System.Drawing.Size timeSize = DrawIF.MeasureString(dc, timeStr, fontSize, FontStyle.Regular, null);
 			int tx = x;
 			int ty = y;
 			var eSize = new System.Drawing.Size();
@@ -286,7 +286,7 @@ namespace MelviRix.Graph.Trend {
 			var timeRect = new System.Drawing.Rectangle(tx, ty, eSize.Width, eSize.Height);
 			DrawIF.FillRectangle(dc, back, timeRect);
 			DrawIF.DrawRectangle(dc, fore, timeRect, 1);
-			DrawIF.DrawText(dc, timeRect.Left + timeRect.Width / 2, timeRect.Top, fontSize, timeStr, fore, Alignment.CENTER, null);
+			DrawIF.DrawText(dc, timeRect.Left + timeRect.Width / 2, timeRect.Top, fontSize, timeStr, fore, Alignment.Center, null);
 		}
 
 		/// <summary>
@@ -316,11 +316,11 @@ namespace MelviRix.Graph.Trend {
 				}
 				string str;
 				PrintMeasurementTime(grid, value, out str);
-				System.Drawing.Size size = DrawIF.MeasureString(dc, str, fontSize, FontStyle.NORMAL, null);
+				System.Drawing.Size size = DrawIF.MeasureString(dc, str, fontSize, FontStyle.Regular, null);
 				if (size.Width < itemWidth) {
-					DrawIF.DrawText(dc, tx, y, fontSize, str, color, Alignment.CENTER, null);
+					DrawIF.DrawText(dc, tx, y, fontSize, str, color, Alignment.Center, null);
 				} else {
-					DrawIF.DrawSuitableText(dc, new System.Drawing.Rectangle(tx - (int)itemWidth / 2, y, (int)itemWidth, size.Height), str, color, Alignment.CENTER, FontStyle.NORMAL, null);
+					DrawIF.DrawSuitableText(dc, new System.Drawing.Rectangle(tx - (int)itemWidth / 2, y, (int)itemWidth, size.Height), str, color, Alignment.Center, FontStyle.Regular, null);
 				}
 			}
 		}

@@ -141,7 +141,7 @@ namespace MelviRix.Graph.Trend
 			trendScreen.GetOrigin(ref origin);
 			
 			var axis = graph.XAxis;
-			DataStatus status = 0;
+			DataStatus status = DataStatus.Normal;
 			var x = axis.GetX(dataNo, ref status) + origin.X;
 			// Printing uses a dotted line.
 			if (!isPrint) {
@@ -285,7 +285,7 @@ namespace MelviRix.Graph.Trend
 			trendScreen.GetOrigin(ref origin);
 			
 			var axis = graph.XAxis;
-			var status = new DataStatus();
+			var status = DataStatus.Normal;
 			var x = axis.GetX(dataNo, ref status) + origin.X;
 			
 			// This gives a 5-pixel-wide hit band centred on the line, from x-2 to x+2.
@@ -316,7 +316,7 @@ namespace MelviRix.Graph.Trend
 			var wave = GetWave(waveNo);
 			// A label is drawn only when its wave is visible and the x-axis lookup gave status 0
 			// in GetPosition.
-			if (wave != null && wave.Visible && status == 0) {
+			if (wave != null && wave.Visible && status == DataStatus.Normal) {
 				var xPad = xPads[waveNo];
 				var yPad = yPads[waveNo];
 				var fontSize = FontSize-4;
@@ -365,8 +365,8 @@ namespace MelviRix.Graph.Trend
 					DataStatus stat;
 					byte lo_limit;
 					wave.GetData(dataNo, out value, out stat, out lo_limit);
-					if (stat == DataStatus.Data) {
-						ret += DataHelper.ConvertValueToString(value, DataStatus.Data, 4, channel.GetUnit(), 2);
+					if (stat == DataStatus.Normal) {
+						ret += DataHelper.ConvertValueToString(value, DataStatus.Normal, 4, channel.GetUnit(), 2);
 					} else {
 						ret = DataStatusHelper.GetStatusLabel(stat);
 					}
@@ -378,7 +378,7 @@ namespace MelviRix.Graph.Trend
 		void GetPosition(int waveNo, out Point point, out DataStatus status, out Rectangle drawRect)
 		{
 			point = Point.Empty;
-			status = new DataStatus();
+			status = DataStatus.Normal;
 			
 			var graph = GetParent(typeof(TrendGraph)) as TrendGraph;
 			var axis = graph.XAxis;
@@ -397,7 +397,7 @@ namespace MelviRix.Graph.Trend
 				wave.GetData(dataNo, out value, out status, out lolimit);
 				// When the value is not plottable, or y falls outside the Int16 range, or the wave
 				// is paused, the anchor goes to the top of the draw area.
-				if (status == 0 || status == DataStatus.IN_OPERATION || status == DataStatus.DATA_TRIGGER) {
+				if (status == DataStatus.Normal || status == DataStatus.IN_OPERATION || status == DataStatus.DATA_TRIGGER) {
 					y = wave.GetY(value, ref status);
 					if (y > Int16.MinValue && y < Int16.MaxValue && status != DataStatus.Pause) {
 						Rectangle r = Rectangle.Empty;
@@ -449,7 +449,7 @@ namespace MelviRix.Graph.Trend
 			var axis = graph.XAxis;
 			Point origin = Point.Empty;
 			graph.scroll.GetOrigin(ref origin);
-			DataStatus statCenter = 0;
+			DataStatus statCenter = DataStatus.Normal;
 			var center = axis.GetX(dataNo, ref statCenter) + origin.X;
 			var min = center;
 			var max = center;

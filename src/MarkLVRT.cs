@@ -130,7 +130,7 @@ namespace MelviRix.Graph.Trend
 
     public override void MouseDown(MouseButtons button, Point point, MelviRix.Graph.Core.Gesture gesture = null)
     {
-      if (button == MouseButtons.LEFT)
+      if (button == MouseButtons.Left)
       {
         this.moveType = IsCursorSelected(point);
         if (this.moveType != MarkPartType.None)
@@ -150,7 +150,7 @@ namespace MelviRix.Graph.Trend
 
     public override void MouseMove(MouseButtons button, Point point, MelviRix.Graph.Core.Gesture gesture = null)
     {
-      if (button == MouseButtons.LEFT)
+      if (button == MouseButtons.Left)
       {
         bool modified = false;
         // MouseMove only moves the mark for a Region grab; a Note grab selects the mark but never
@@ -189,7 +189,7 @@ namespace MelviRix.Graph.Trend
         }
         else
         {
-          pane.SetCursor(CursorType.ARROW);
+          pane.SetCursor(CursorType.Arrow);
         }
       }
     }
@@ -208,7 +208,7 @@ namespace MelviRix.Graph.Trend
         parent.Draw();
         parent.Flush();
       }
-      else if (button == MouseButtons.RIGHT)
+      else if (button == MouseButtons.Right)
       {
         if (ContextActivated != null)
           ContextActivated(this, null);
@@ -361,7 +361,7 @@ namespace MelviRix.Graph.Trend
     private int GetYPosition(Wave wave, double value)
     {
       TrendGraph parent = this.GetParent(typeof(TrendGraph)) as TrendGraph;
-      DataStatus status = DataStatus.GOOD;
+      DataStatus status = DataStatus.Normal;
       int result = wave.GetY(value, ref status);
       Rectangle rect = Rectangle.Empty;
       parent.GetLocation(ref rect);
@@ -544,7 +544,7 @@ namespace MelviRix.Graph.Trend
         {
           unit = channel.GetUnit();
         }
-        valueLabel = DataHelper.ConvertValueToString(scaledValue, DataStatus.GOOD, 3, unit);
+        valueLabel = DataHelper.ConvertValueToString(scaledValue, DataStatus.Normal, 3, unit);
       }
 
       return valueLabel;

@@ -168,7 +168,7 @@ namespace MelviRix.Graph.Trend
 			TrendScreen graph = (tg.scroll as TrendScreen);
 			XAxis axis = tg.XAxis;
 
-			DataStatus status = DataStatus.NORMAL;
+			DataStatus status = DataStatus.Normal;
 			Point origin = Point.Empty;
 			graph.GetOrigin(ref origin);
 			int xa = axis.GetX(CursorA, ref status) + origin.X;
@@ -373,7 +373,7 @@ namespace MelviRix.Graph.Trend
 				else if (moveType == MarkPartType.ValueLabel)
 				{
 					TrendAxis axis = (GetParent(typeof(TrendGraph)) as TrendGraph).XAxis;
-					DataStatus status = DataStatus.NORMAL;
+					DataStatus status = DataStatus.Normal;
 					int px = axis.GetVX(CursorB, ref status);
 					// Dragging the value label across cursor B flips the label's side. A redraw is
 					// requested only when the side actually changes.
@@ -563,7 +563,7 @@ namespace MelviRix.Graph.Trend
 
 		private int GetPosition(long cursor)
 		{
-			DataStatus status = DataStatus.NORMAL;
+			DataStatus status = DataStatus.Normal;
 			TrendGraph graph = (GetParent(typeof(TrendGraph)) as TrendGraph);
 			TrendAxis axis = graph.XAxis;
 			Point offset = Point.Empty;
@@ -579,7 +579,7 @@ namespace MelviRix.Graph.Trend
 			if (channel != null)
 			{
 				double value = 0;
-				DataStatus status = DataStatus.NORMAL;
+				DataStatus status = DataStatus.Normal;
 				byte el = 0;
 				channel.GetData(this.CursorB, ref value, ref status, ref el);
 				string unit = channel.GetUnit();
@@ -595,7 +595,7 @@ namespace MelviRix.Graph.Trend
 			if (channel != null)
 			{
 				string unit = channel.GetUnit();
-				sValue = DataHelper.ConvertValueToString(value, DataStatus.NORMAL, 4, unit, 2);
+				sValue = DataHelper.ConvertValueToString(value, DataStatus.Normal, 4, unit, 2);
 				sValue = prefix + ": " + sValue;
 			}
 			return sValue;
@@ -608,7 +608,7 @@ namespace MelviRix.Graph.Trend
 			if (channel != null)
 			{
 				string unit = LibChannelMath.StraightLineFit.GetChangeRateUnit(channel);
-				sValue = DataHelper.ConvertValueToString(changeRate, DataStatus.NORMAL, 4, unit, 2);
+				sValue = DataHelper.ConvertValueToString(changeRate, DataStatus.Normal, 4, unit, 2);
 				string sTime = FormatTimeSpan(responseTime);
 				sValue = (sValue + "\r\n") + sTime;
 			}
@@ -736,7 +736,7 @@ namespace MelviRix.Graph.Trend
 			long no1 = GetDeltaT1DataNo();
 			long no2 = GetDeltaT2DataNo();
 			double min = 0, max = 0;
-			DataStatus status = DataStatus.NORMAL;
+			DataStatus status = DataStatus.Normal;
 			byte el = 0;
 			GetChannel().GetNormalMinMax(no1, no2, ref min, ref max, ref status, ref el);
 			return min;
@@ -747,7 +747,7 @@ namespace MelviRix.Graph.Trend
 			long no1 = GetDeltaT1DataNo();
 			long no2 = GetDeltaT2DataNo();
 			double min = 0, max = 0;
-			DataStatus status = DataStatus.NORMAL;
+			DataStatus status = DataStatus.Normal;
 			byte el = 0;
 			GetChannel().GetNormalMinMax(no1, no2, ref min, ref max, ref status, ref el);
 			return max;
@@ -791,7 +791,7 @@ namespace MelviRix.Graph.Trend
 			double dt1Value = 0;
 			double dt2Value = 0;
 			byte el = 0;
-			DataStatus status = DataStatus.NORMAL;
+			DataStatus status = DataStatus.Normal;
 			channel.GetData(no1, ref dt1Value, ref status, ref el);
 			channel.GetData(no2, ref dt2Value, ref status, ref el);
 			// Response time scales the recorded change (dt2Value - dt1Value) by (upperLimit -
@@ -849,7 +849,7 @@ namespace MelviRix.Graph.Trend
 			TrendGraph tg = (GetParent(typeof(TrendGraph)) as TrendGraph);
 			TrendScreen clip = (tg.scroll as TrendScreen);
 			TrendAxis axis = tg.XAxis;
-			DataStatus status = DataStatus.NORMAL;
+			DataStatus status = DataStatus.Normal;
 			int x1 = axis.GetVX(CursorA, ref status);
 			int x2 = axis.GetVX(CursorB, ref status);
 			Rectangle rect = new Rectangle(); // graph rectangle
@@ -924,7 +924,7 @@ namespace MelviRix.Graph.Trend
 		{
 			Wave wave = GetWave();
 			TrendGraph tg = (GetParent(typeof(TrendGraph)) as TrendGraph);
-			DataStatus status = DataStatus.NORMAL;
+			DataStatus status = DataStatus.Normal;
 			int y = 0;
 			// A NaN value skips the wave mapping, so y is just the graph top.
 			if (!double.IsNaN(value))

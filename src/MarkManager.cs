@@ -149,8 +149,8 @@ namespace MelviRix.Graph.Trend
 						Point point;
 						DataStatus status;
 						item.GetPosition(out point, out status);
-						// A line is drawn only when the mark position status is 0.
-						if (status == 0)
+						// A line is drawn only when the mark position status is Normal.
+						if (status == DataStatus.Normal)
 						{
 							// The line spans only from startY to endY, so the caller picks how
 							// much of the vertical it covers.

@@ -91,7 +91,7 @@ namespace MelviRix.Graph.Trend
 			Rectangle drawRect;
 			GetPosition(out point, out status, out drawRect);
 			// The callout is drawn only when its wave is visible and the data status is normal.
-			if (GetWave()?.Visible == true && status == 0)
+			if (GetWave()?.Visible == true && status == DataStatus.Normal)
 			{
 				DrawIF.SaveState(dc);
 				Clip(dc);
@@ -99,7 +99,7 @@ namespace MelviRix.Graph.Trend
 				int fsize = FontSize - 4;
 				string label = GetLabel();
 				Point point2 = point;
-				Size size = DrawIF.MeasureString(dc, label, fsize, MelviRix.Platform.FontStyle.Normal);
+				Size size = DrawIF.MeasureString(dc, label, fsize, MelviRix.Platform.FontStyle.Regular);
 				int xp = XS(xPad);
 				int yp = YS(yPad);
 				// The stored padding is scaled and then clamped to the graph, so an out-of-range
@@ -299,7 +299,7 @@ namespace MelviRix.Graph.Trend
 				Point point2 = point;
 				// The text is measured on the back buffer, since no drawing context is passed
 				// here.
-				Size size = DrawIF.MeasureString(BackDC(), label, fsize, MelviRix.Platform.FontStyle.Normal);
+				Size size = DrawIF.MeasureString(BackDC(), label, fsize, MelviRix.Platform.FontStyle.Regular);
 				int xp = XS(xPad);
 				int yp = YS(yPad);
 				CheckPad(point, size, drawRect, ref xp, ref yp);

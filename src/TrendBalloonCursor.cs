@@ -50,7 +50,7 @@ namespace MelviRix.Graph.Trend
 					TrendScreen trendScreen = base.parent as TrendScreen;
 					TrendGraph trendGraph = base.parent.parent as TrendGraph;
 					TrendAxis xAxis = trendGraph.XAxis;
-					DataStatus dataStatus = DataStatus.Ok;
+					DataStatus dataStatus = DataStatus.Normal;
 					Point point = Point.Empty;
 					trendScreen.GetOrigin(ref point);
 					int left = xAxis.GetX(cursor, ref dataStatus);
@@ -81,7 +81,7 @@ namespace MelviRix.Graph.Trend
 			if (this.showValue)
 			{
 				XAxis xAxis = (base.parent.parent as TrendGraph).XAxis;
-				DataStatus dataStatus = DataStatus.Ok;
+				DataStatus dataStatus = DataStatus.Normal;
 				long from;
 				long to;
 				xAxis.GetDrawArea(out from, out to);
@@ -182,7 +182,7 @@ namespace MelviRix.Graph.Trend
 			{
 				base.Clip(dc);
 				trendGraph.GetLocation(ref rectangle);
-				DataStatus dataStatus = DataStatus.Ok;
+				DataStatus dataStatus = DataStatus.Normal;
 				int top = base.parent.Rect.Top + rectangle.Top;
 				int bottom = top + base.parent.Height;
 				int cursorX = xAxis.GetX(cursor, ref dataStatus);
@@ -216,7 +216,7 @@ namespace MelviRix.Graph.Trend
 			double value;
 			byte b;
 			wave.GetData(cursor, out value, out status, out b);
-			if (status == DataStatus.Ok || status == DataStatus.OverPlus || status == DataStatus.OverMinus)
+			if (status == DataStatus.Normal || status == DataStatus.OverPlus || status == DataStatus.OverMinus)
 			{
 				DataStatus dataStatus = status;
 				int y = wave.GetY(value, ref dataStatus);
@@ -226,7 +226,7 @@ namespace MelviRix.Graph.Trend
 				{
 					y += offsetY;
 					IChannel channel = wave.GetChannel();
-					this.DrawBalloon(dc, x, y, direction, wave.ForeColor, background, DigitFormat.F, channel.GetTagInfo().decimalPoint, status, value, channel.GetUnit(), wave);
+					this.DrawBalloon(dc, x, y, direction, wave.ForeColor, background, DigitFormat.Fixed, channel.GetTagInfo().decimalPoint, status, value, channel.GetUnit(), wave);
 					DrawIF.DrawEllipse(dc, new Rectangle(x - base.XS(2), y - base.XS(2), base.XS(4), base.XS(4)), base.ForeColor, 1);
 				}
 			}
@@ -303,7 +303,7 @@ namespace MelviRix.Graph.Trend
 			{
 				base.Clip(dc);
 				trendGraph.GetLocation(ref rectangle);
-				DataStatus dataStatus = DataStatus.Ok;
+				DataStatus dataStatus = DataStatus.Normal;
 				int top = base.parent.Rect.Top + rectangle.Top;
 				int bottom = top + base.parent.Height;
 				int cursorX = xAxis.GetX(cursor, ref dataStatus);
@@ -427,7 +427,7 @@ namespace MelviRix.Graph.Trend
 			double value;
 			byte b;
 			wave.GetData(cursor, out value, out status, out b);
-			if (status == DataStatus.Ok || status == DataStatus.OverPlus || status == DataStatus.OverMinus)
+			if (status == DataStatus.Normal || status == DataStatus.OverPlus || status == DataStatus.OverMinus)
 			{
 				int balloonX = x;
 				if (direction)
@@ -443,7 +443,7 @@ namespace MelviRix.Graph.Trend
 				if (cursorY > -32768 && cursorY < 32767 && status != DataStatus.Hold)
 				{
 					IChannel channel = wave.GetChannel();
-					this.PrintBalloon(dc, balloonX, balloonY, direction, wave.ForeColor, background, DigitFormat.F, channel.GetTagInfo().decimalPoint, status, value, channel.GetUnit(), wave);
+					this.PrintBalloon(dc, balloonX, balloonY, direction, wave.ForeColor, background, DigitFormat.Fixed, channel.GetTagInfo().decimalPoint, status, value, channel.GetUnit(), wave);
 					DrawIF.DrawEllipse(dc, new Rectangle(x - base.XS(2), cursorY - base.XS(2), base.XS(4), base.XS(4)), base.ForeColor, 1);
 					if (direction)
 					{
@@ -520,8 +520,8 @@ namespace MelviRix.Graph.Trend
 		{
 			switch (status)
 			{
-			case DataStatus.Ok:
-				if (type == DigitFormat.F)
+			case DataStatus.Normal:
+				if (type == DigitFormat.Fixed)
 				{
 					if (this.DimensionAutoConvert)
 					{

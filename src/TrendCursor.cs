@@ -109,14 +109,14 @@ namespace MelviRix.Graph.Trend
                         case DataStatus.OVER_RANGE_LOW:
                         case DataStatus.OVER_UPPER_LIMIT:
                         case DataStatus.OVER_LOWER_LIMIT:
-                        case DataStatus.NORMAL:
-                        case DataStatus.INIT:
+                        case DataStatus.Normal:
+                        case DataStatus.NG:
                             int cy1 = wave.GetY(data, ref status);
                             // Y values outside the short range are skipped so off-scale points
                             // draw no dot. Points whose status is still INIT after GetY are also
                             // skipped.
                             if ((cy1 > short.MinValue) && (cy1 < short.MaxValue)
-                                && (status != DataStatus.INIT)
+                                && (status != DataStatus.NG)
                                 )
                             {
                                 // GetY returns a value relative to the graph, so the graph's top
@@ -136,7 +136,7 @@ namespace MelviRix.Graph.Trend
         {
             XAxis xAxis = ((TrendGraph)parent.parent).XAxis;
             int x;
-            DataStatus status = 0;
+            DataStatus status = DataStatus.Normal;
             if ((cursorA >= 0) || (cursorB >= 0))
             {
                 DrawIF.SaveState(dc);
@@ -384,7 +384,7 @@ namespace MelviRix.Graph.Trend
                 TrendAxis axis = ((TrendGraph)parent.parent).XAxis;
 
                 int x, y, height;
-                DataStatus status = 0;
+                DataStatus status = DataStatus.Normal;
                 Point dp = Point.Empty;
                 parent.GetOrigin(ref dp);
                 // The hit strip is measured in the virtual (scrolled) X, running from 2 scaled
@@ -519,7 +519,7 @@ namespace MelviRix.Graph.Trend
             TrendScreen screen = (TrendScreen)parent;
             TrendAxis axis = ((TrendGraph)parent.parent).XAxis;
             int x, y, width, height;
-            DataStatus status = 0;
+            DataStatus status = DataStatus.Normal;
             
             Point dp;
             dp = new Point();

@@ -57,7 +57,7 @@ namespace MelviRix.Graph.Trend
 			// axis draw area.
 			if (rangeA >= 0L && rangeB >= 0L && rangeA <= num2 && rangeB >= num)
 			{
-				DataStatus dataStatus = DataStatus.Valid;
+				DataStatus dataStatus = DataStatus.Normal;
 				DrawIF.SaveState(dc);
 				this.Clip(dc);
 				Rectangle rect = default(Rectangle);
@@ -86,7 +86,7 @@ namespace MelviRix.Graph.Trend
 				this.Clip(dc);
 				if (this.rangeA >= 0L && this.rangeB >= 0L)
 				{
-					DataStatus dataStatus = 0;
+					DataStatus dataStatus = DataStatus.Normal;
 					// The area is widened by 2 pixels on each side so the outer outline is fully
 					// repainted, and the cursor is redrawn on top.
 					int num = xAxis.GetX(this.rangeA, ref dataStatus) - ((GraphObj)xAxis).Rect.Left - 2;
@@ -358,7 +358,7 @@ namespace MelviRix.Graph.Trend
 		{
 			TrendScreen trendScreen = (TrendScreen)this.parent;
 			TrendAxis xAxis = ((TrendGraph)trendScreen.parent).XAxis;
-			DataStatus dataStatus = 0;
+			DataStatus dataStatus = DataStatus.Normal;
 			Point point = default(Point);
 			((GraphObj)trendScreen).GetOrigin(ref point);
 			// The 2-pixel widening on each side covers the double outline and matches the hit
@@ -457,7 +457,7 @@ namespace MelviRix.Graph.Trend
 			{
 				TrendScreen trendScreen = (TrendScreen)this.parent;
 				TrendAxis xAxis = ((TrendGraph)trendScreen.parent).XAxis;
-				DataStatus dataStatus = 0;
+				DataStatus dataStatus = DataStatus.Normal;
 				Point point2 = default(Point);
 				((GraphObj)trendScreen).GetOrigin(ref point2);
 				int x = ((TrendAxis)xAxis).GetVX(range, ref dataStatus) + (int)point2.X - 2;

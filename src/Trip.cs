@@ -81,7 +81,7 @@ namespace MelviRix.Graph.Trend
             // SetFormat is called after SetDecimalPoint, so the format string is rebuilt from the
             // final format type with two decimals.
             this.SetDecimalPoint(2);
-            this.SetFormat(DigitFormat.Decimal);
+            this.SetFormat(DigitFormat.Fixed);
             this.activeYAxisPosition = 0;
         }
 
@@ -397,8 +397,8 @@ namespace MelviRix.Graph.Trend
         public void SetDecimalPoint(int deciPos)
         {
             this.deciPos = deciPos;
-            // Any format other than Decimal uses exponent notation.
-            if (DigitFormat.Decimal == this.formatType)
+            // Any format other than Fixed uses exponent notation.
+            if (DigitFormat.Fixed == this.formatType)
             {
                 this.format = MakeFFormatStr(deciPos);
             }

@@ -401,7 +401,7 @@ namespace MelviRix.Graph.Trend
 
             if (statusMin == 0 && statusMax == 0)
             {
-                status = DataStatus.OK;
+                status = DataStatus.Normal;
             }
             else
                 status = DataStatus.NG;
@@ -424,7 +424,7 @@ namespace MelviRix.Graph.Trend
 
             switch (targetStatus)
             {
-                case DataStatus.OK:
+                case DataStatus.Normal:
                     {
                         double position = Y + DrawHelper.GetPositionFromMax(Height - 1, axisMin, axisMax, data);
 
@@ -445,11 +445,11 @@ namespace MelviRix.Graph.Trend
                     // For a normal axis, large values go to the top, where the smallest y is. On
                     // an inverted axis the side flips.
                     pos = axisMin < axisMax ? short.MinValue : short.MaxValue;
-                    status = DataStatus.OK;
+                    status = DataStatus.Normal;
                     break;
                 case DataStatus.Small:
                     pos = axisMin < axisMax ? short.MaxValue : short.MinValue;
-                    status = DataStatus.OK;
+                    status = DataStatus.Normal;
                     break;
                 default:
                     pos = 0;
@@ -693,7 +693,7 @@ namespace MelviRix.Graph.Trend
             // Inverse of GetY. The top pixel maps to axisMax and the bottom to axisMin, e.g. for
             // 0..100 over 101 px, offset 50 gives 50.
             value = (double)((axisMin - axisMax) / (Height - 1) * pos + axisMax);
-            return DataStatus.OK;
+            return DataStatus.Normal;
         }
 
         public void ZoomAxis(double scale)

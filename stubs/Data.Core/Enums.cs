@@ -1,19 +1,12 @@
 // Stand-in for the maker's framework (MelviRix.Data.Core): the enums that src/ uses, with the
-// values it calls. Where src/ shows two names to be one value, they are given one value.
+// values it calls.
 namespace MelviRix.Data.Core
 {
     public enum DataStatus
     {
         Normal,
-        NORMAL = Normal,
-        Ok = Normal,
-        OK = Normal,
-        GOOD = Normal,
-        Valid = Normal,
-        Data = Normal,
         /// <summary>Not good; YAxis.GetY gives it for what it cannot place.</summary>
         NG,
-        INIT = NG,
         Invalid,
         UNKNOWN,
         NoData,
@@ -47,8 +40,6 @@ namespace MelviRix.Data.Core
         NONE,
         /// <summary>Fixed-point, F format.</summary>
         Fixed,
-        F = Fixed,
-        Decimal = Fixed,
         Exp,
     }
 

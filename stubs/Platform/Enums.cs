@@ -1,13 +1,11 @@
 // Stand-in for the maker's framework (MelviRix.Platform): the enums that src/ uses, with the
-// values it calls. Where src/ spells one value two ways, both names are given that value.
+// values it calls.
 namespace MelviRix.Platform
 {
     public enum MouseButtons
     {
         Left,
         Right,
-        LEFT = Left,
-        RIGHT = Right,
     }
 
     public enum TimerType
@@ -19,8 +17,6 @@ namespace MelviRix.Platform
     public enum FontStyle
     {
         Regular,
-        Normal = Regular,
-        NORMAL = Regular,
     }
 
     /// <summary>Where a text goes against its x (or inside its rectangle).</summary>
@@ -30,7 +26,6 @@ namespace MelviRix.Platform
         Left,
         Near,
         Center,
-        CENTER = Center,
         MiddleCenter,
         Right,
     }
@@ -47,7 +42,6 @@ namespace MelviRix.Platform
         Default,
         Normal,
         Arrow,
-        ARROW = Arrow,
         Pointer,
         Hand,
         HResize,
