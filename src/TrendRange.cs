@@ -24,12 +24,12 @@ namespace MelviRix.Graph.Trend
 		public TrendRange(GraphObj parent, int x, int y, int width, int height, TrendAxis xAxis) : base(parent, x, y, width, height)
 		{
 			// A value of -1 means the edge is unset, and neither drawing nor hit testing uses it.
-			this.rangeA = -1L;
-			this.rangeB = -1L;
-			this.nextNo = 0L;
+			this.rangeA = -1;
+			this.rangeB = -1;
+			this.nextNo = 0;
 			this.xAxis = xAxis;
-			base.ForeColor = PColor.White;
-			this.moveRange = TrendRange.MoveRangeType.None;
+			this.ForeColor = PColor.White;
+			this.moveRange = MoveRangeType.None;
 			this.startDragging = false;
 		}
 		public override void ArrangePrivate()
@@ -50,25 +50,25 @@ namespace MelviRix.Graph.Trend
 		}
 		protected virtual void DrawRange(object dc, long rangeA, long rangeB)
 		{
-			long num;
-			long num2;
-			((TrendAxis)this.xAxis).GetDrawArea(out num, out num2);
+			long start;
+			long end;
+			this.xAxis.GetDrawArea(out start, out end);
 			// The box is drawn only when both edges are set (non-negative) and it overlaps the
 			// axis draw area.
-			if (rangeA >= 0L && rangeB >= 0L && rangeA <= num2 && rangeB >= num)
+			if (rangeA >= 0 && rangeB >= 0 && rangeA <= end && rangeB >= start)
 			{
 				DataStatus dataStatus = DataStatus.Normal;
 				DrawIF.SaveState(dc);
 				this.Clip(dc);
 				Rectangle rect = default(Rectangle);
-				((GraphObj)this.parent).GetLocation(ref rect);
-				int num3 = rect.Top;
-				int num4 = num3 + this.parent.Height - 1;
-				Point empty = Point.Empty;
-				((GraphObj)this.parent).GetOrigin(ref empty);
-				int left = ((TrendAxis)this.xAxis).GetX(rangeA, ref dataStatus) + empty.X;
-				int num5 = ((TrendAxis)this.xAxis).GetX(rangeB, ref dataStatus) + empty.X;
-				Rectangle rectangle = new Rectangle(left, num3, num5 - left, num4 - num3);
+				this.parent.GetLocation(ref rect);
+				int top = rect.Top;
+				int bottom = top + this.parent.Height - 1;
+				Point origin = Point.Empty;
+				this.parent.GetOrigin(ref origin);
+				int left = this.xAxis.GetX(rangeA, ref dataStatus) + origin.X;
+				int right = this.xAxis.GetX(rangeB, ref dataStatus) + origin.X;
+				Rectangle rectangle = new Rectangle(left, top, right - left, bottom - top);
 				DrawIF.DrawRectangle(dc, this.ForeColor, rectangle, 1);
 				// The second rectangle sits 1 pixel inside the first, which gives the double
 				// outline.
@@ -79,19 +79,19 @@ namespace MelviRix.Graph.Trend
 		}
 		public override void Erase(object dc)
 		{
-			XAxis xAxis = ((TrendGraph)((GraphObj)this.parent).parent).XAxis;
-			if (this.rangeA >= 0L || this.rangeB >= 0L)
+			XAxis xAxis = ((TrendGraph)this.parent.parent).XAxis;
+			if (this.rangeA >= 0 || this.rangeB >= 0)
 			{
 				DrawIF.SaveState(dc);
 				this.Clip(dc);
-				if (this.rangeA >= 0L && this.rangeB >= 0L)
+				if (this.rangeA >= 0 && this.rangeB >= 0)
 				{
 					DataStatus dataStatus = DataStatus.Normal;
 					// The area is widened by 2 pixels on each side so the outer outline is fully
 					// repainted, and the cursor is redrawn on top.
-					int num = xAxis.GetX(this.rangeA, ref dataStatus) - ((GraphObj)xAxis).Rect.Left - 2;
-					int num2 = xAxis.GetX(this.rangeB, ref dataStatus) - ((GraphObj)xAxis).Rect.Left + 2;
-					((TrendScreen)this.parent).DrawArea(dc, num, num2 - num);
+					int left = xAxis.GetX(this.rangeA, ref dataStatus) - xAxis.Rect.Left - 2;
+					int right = xAxis.GetX(this.rangeB, ref dataStatus) - xAxis.Rect.Left + 2;
+					((TrendScreen)this.parent).DrawArea(dc, left, right - left);
 				}
 				((TrendScreen)this.parent).DrawCursor(dc);
 				DrawIF.RestoreState(dc);
@@ -113,13 +113,13 @@ namespace MelviRix.Graph.Trend
 				// right edge is the one dragged.
 				if (this.IsRangeSelected(this.rangeB, point))
 				{
-					this.moveRange = TrendRange.MoveRangeType.RangeB;
+					this.moveRange = MoveRangeType.RangeB;
 					this.startDragging = true;
 					return;
 				}
 				if (this.IsRangeSelected(this.rangeA, point))
 				{
-					this.moveRange = TrendRange.MoveRangeType.RangeA;
+					this.moveRange = MoveRangeType.RangeA;
 					this.startDragging = true;
 					return;
 				}
@@ -129,28 +129,28 @@ namespace MelviRix.Graph.Trend
 		{
 			if (button == MouseButtons.Left)
 			{
-				base.KillTimer(TimerType.DragScroll);
-				object obj = this.BackDC();
-				object obj2 = this.DC();
-				DrawIF.SaveState(obj2);
-				DrawIF.SaveState(obj);
-				if (this.moveRange == TrendRange.MoveRangeType.RangeA)
+				this.KillTimer(TimerType.DragScroll);
+				object backDC = this.BackDC();
+				object dc = this.DC();
+				DrawIF.SaveState(dc);
+				DrawIF.SaveState(backDC);
+				if (this.moveRange == MoveRangeType.RangeA)
 				{
-					this.DrawRange(obj2, this.rangeA, this.rangeB);
+					this.DrawRange(dc, this.rangeA, this.rangeB);
 					long newRange = this.GetDataNo(point.X);
 					this.UpdateRangeA(ref this.rangeA, ref this.rangeB, newRange);
 				}
-				else if (this.moveRange == TrendRange.MoveRangeType.RangeB)
+				else if (this.moveRange == MoveRangeType.RangeB)
 				{
-					this.DrawRange(obj2, this.rangeA, this.rangeB);
-					long newRange2 = this.GetDataNo(point.X);
-					this.UpdateRangeB(ref this.rangeA, ref this.rangeB, newRange2);
+					this.DrawRange(dc, this.rangeA, this.rangeB);
+					long newRange = this.GetDataNo(point.X);
+					this.UpdateRangeB(ref this.rangeA, ref this.rangeB, newRange);
 				}
-				this.moveRange = TrendRange.MoveRangeType.None;
-				this.DrawPrivate(obj);
-				this.Flush(obj2, obj);
-				DrawIF.RestoreState(obj);
-				DrawIF.RestoreState(obj2);
+				this.moveRange = MoveRangeType.None;
+				this.DrawPrivate(backDC);
+				this.Flush(dc, backDC);
+				DrawIF.RestoreState(backDC);
+				DrawIF.RestoreState(dc);
 			}
 		}
 		public override void MouseMove(MouseButtons button, Point point, Gesture gesture = null)
@@ -158,66 +158,66 @@ namespace MelviRix.Graph.Trend
 			if (button == MouseButtons.Left)
 			{
 				Scroll scroll = this.parent as Scroll;
-				TrendRange.mouseX = point.X;
-				if (point.X >= scroll.viewPointX - 3L && point.X < scroll.viewPointX + this.parent.Width + 3L)
+				mouseX = point.X;
+				if (point.X >= scroll.viewPointX - 3 && point.X < scroll.viewPointX + this.parent.Width + 3)
 				{
-					base.KillTimer(TimerType.DragScroll);
+					this.KillTimer(TimerType.DragScroll);
 				}
 				else
 				{
-					base.SetTimer(TimerType.DragScroll, 50);
+					this.SetTimer(TimerType.DragScroll, 50);
 				}
 				// The 3-pixel margin lets the pointer sit slightly past either visible edge
 				// without starting the auto-scroll timer; beyond it the timer fires every 50 ms
 				// until the pointer returns.
 				long dataNo = this.GetDataNo(point.X);
-				if (this.moveRange == TrendRange.MoveRangeType.RangeA && dataNo != this.rangeA)
+				if (this.moveRange == MoveRangeType.RangeA && dataNo != this.rangeA)
 				{
-					object obj = this.BackDC();
-					object obj2 = this.DC();
-					DrawIF.SaveState(obj2);
-					DrawIF.SaveState(obj);
+					object backDC = this.BackDC();
+					object dc = this.DC();
+					DrawIF.SaveState(dc);
+					DrawIF.SaveState(backDC);
 					// On the first move of a drag the whole box is erased once. Later moves only
 					// refresh the old box area.
 					if (this.startDragging)
 					{
-						this.Erase(obj);
-						this.Flush(obj2, obj);
+						this.Erase(backDC);
+						this.Flush(dc, backDC);
 						this.startDragging = false;
 					}
-					this.Clip(obj2);
-					this.Clip(obj);
+					this.Clip(dc);
+					this.Clip(backDC);
 					// The old box area is restored from the back buffer before the edges change,
 					// so no outline is left behind.
-					this.FlushRange(obj2, obj, this.rangeA, this.rangeB);
+					this.FlushRange(dc, backDC, this.rangeA, this.rangeB);
 					this.UpdateRangeA(ref this.rangeA, ref this.rangeB, dataNo);
-					this.DrawRange(obj2, this.rangeA, this.rangeB);
-					DrawIF.RestoreState(obj);
-					DrawIF.RestoreState(obj2);
+					this.DrawRange(dc, this.rangeA, this.rangeB);
+					DrawIF.RestoreState(backDC);
+					DrawIF.RestoreState(dc);
 					if (this.ValueChanged != null)
 					{
 						this.ValueChanged(this, null);
 					}
 				}
-				if (this.moveRange == TrendRange.MoveRangeType.RangeB && dataNo != this.rangeB)
+				if (this.moveRange == MoveRangeType.RangeB && dataNo != this.rangeB)
 				{
-					object obj3 = this.BackDC();
-					object obj4 = this.DC();
-					DrawIF.SaveState(obj4);
-					DrawIF.SaveState(obj3);
+					object backDC = this.BackDC();
+					object dc = this.DC();
+					DrawIF.SaveState(dc);
+					DrawIF.SaveState(backDC);
 					if (this.startDragging)
 					{
-						this.Erase(obj3);
-						this.Flush(obj4, obj3);
+						this.Erase(backDC);
+						this.Flush(dc, backDC);
 						this.startDragging = false;
 					}
-					this.Clip(obj4);
-					this.Clip(obj3);
-					this.FlushRange(obj4, obj3, this.rangeA, this.rangeB);
+					this.Clip(dc);
+					this.Clip(backDC);
+					this.FlushRange(dc, backDC, this.rangeA, this.rangeB);
 					this.UpdateRangeB(ref this.rangeA, ref this.rangeB, dataNo);
-					this.DrawRange(obj4, this.rangeA, this.rangeB);
-					DrawIF.RestoreState(obj3);
-					DrawIF.RestoreState(obj4);
+					this.DrawRange(dc, this.rangeA, this.rangeB);
+					DrawIF.RestoreState(backDC);
+					DrawIF.RestoreState(dc);
 					if (this.ValueChanged != null)
 					{
 						this.ValueChanged(this, null);
@@ -227,11 +227,11 @@ namespace MelviRix.Graph.Trend
 		}
 		public override void MouseMove(Point point, Gesture gesture = null)
 		{
-			bool flag = this.IsRangeSelected(this.rangeA, point) || this.IsRangeSelected(this.rangeB, point);
-			GraphPane pane = base.GetPane();
+			bool selected = this.IsRangeSelected(this.rangeA, point) || this.IsRangeSelected(this.rangeB, point);
+			GraphPane pane = this.GetPane();
 			if (pane != null)
 			{
-				if (flag)
+				if (selected)
 				{
 					pane.SetCursor(CursorType.Hand);
 					return;
@@ -241,114 +241,114 @@ namespace MelviRix.Graph.Trend
 		}
 		public override void OnTimer(TimerType type)
 		{
-			int num = 0;
+			int step = 0;
 			if (type == TimerType.DragScroll)
 			{
 				Scroll scroll = this.parent as Scroll;
 				int width = this.parent.Width;
-				if ((long)TrendRange.mouseX > scroll.viewPointX + (long)width + 3L)
+				if (mouseX > scroll.viewPointX + width + 3)
 				{
 					// The step equals how far the pointer is past the right margin. For example,
 					// with viewPointX 100, width 400 and mouseX 520, the step is 520 - 100 - 400 -
 					// 3 = 17.
-					num = (int)((long)TrendRange.mouseX - scroll.viewPointX - (long)width - 3L);
+					step = (int)(mouseX - scroll.viewPointX - width - 3);
 					// There is no scrolling once the view already reaches the right end, and a
 					// zero step stops the timer below.
-					if (scroll.viewPointX >= scroll.vsizeX - (long)width)
+					if (scroll.viewPointX >= scroll.vsizeX - width)
 					{
-						num = 0;
+						step = 0;
 					}
 				}
-				else if ((long)TrendRange.mouseX < scroll.viewPointX - 3L)
+				else if (mouseX < scroll.viewPointX - 3)
 				{
-					num = (int)((long)TrendRange.mouseX - scroll.viewPointX + 3L);
-					if (scroll.viewPointX <= 0L)
+					step = (int)(mouseX - scroll.viewPointX + 3);
+					if (scroll.viewPointX <= 0)
 					{
-						num = 0;
+						step = 0;
 					}
 				}
-				if (num != 0)
+				if (step != 0)
 				{
 					// The new view position is clamped to the range 0 to vsizeX - width, so a
 					// large step never scrolls past either end.
-					int num2 = (int)(scroll.viewPointX + (long)num);
-					if (num2 < 0)
+					int viewX = (int)(scroll.viewPointX + step);
+					if (viewX < 0)
 					{
-						num2 = 0;
+						viewX = 0;
 					}
-					else if ((long)num2 > scroll.vsizeX - (long)width)
+					else if (viewX > scroll.vsizeX - width)
 					{
-						num2 = (int)(scroll.vsizeX - (long)width);
+						viewX = (int)(scroll.vsizeX - width);
 					}
 					// While ScrollX runs, the dragged edge is held at -1 so any repaint triggered
 					// by the scroll skips the box, because DrawRange and Erase need both edges to
 					// be non-negative. The edge value is put back right after.
-					long num3 = -1L;
-					if (this.moveRange == TrendRange.MoveRangeType.RangeA)
+					long heldEdge = -1;
+					if (this.moveRange == MoveRangeType.RangeA)
 					{
-						num3 = this.rangeA;
-						this.rangeA = -1L;
+						heldEdge = this.rangeA;
+						this.rangeA = -1;
 					}
-					else if (this.moveRange == TrendRange.MoveRangeType.RangeB)
+					else if (this.moveRange == MoveRangeType.RangeB)
 					{
-						num3 = this.rangeB;
-						this.rangeB = -1L;
+						heldEdge = this.rangeB;
+						this.rangeB = -1;
 					}
-					this.ScrollX(num2);
-					if (this.moveRange == TrendRange.MoveRangeType.RangeA)
+					this.ScrollX(viewX);
+					if (this.moveRange == MoveRangeType.RangeA)
 					{
-						this.rangeA = num3;
+						this.rangeA = heldEdge;
 					}
-					else if (this.moveRange == TrendRange.MoveRangeType.RangeB)
+					else if (this.moveRange == MoveRangeType.RangeB)
 					{
-						this.rangeB = num3;
+						this.rangeB = heldEdge;
 					}
 					// The pointer stays still on screen while the content moves under it, so its
 					// content-space X advances by the scroll step. The next tick then scrolls
 					// again if it is still outside.
-					TrendRange.mouseX += num;
+					mouseX += step;
 				}
 				else
 				{
-					base.KillTimer(TimerType.DragScroll);
+					this.KillTimer(TimerType.DragScroll);
 				}
-				object obj = this.DC();
-				object obj2 = this.BackDC();
-				long dataNo = this.GetDataNo(TrendRange.mouseX);
-				bool flag = false;
-				DrawIF.SaveState(obj);
-				DrawIF.SaveState(obj2);
-				this.Clip(obj);
-				this.Clip(obj2);
-				if (this.moveRange == TrendRange.MoveRangeType.RangeA)
+				object dc = this.DC();
+				object backDC = this.BackDC();
+				long dataNo = this.GetDataNo(mouseX);
+				bool changed = false;
+				DrawIF.SaveState(dc);
+				DrawIF.SaveState(backDC);
+				this.Clip(dc);
+				this.Clip(backDC);
+				if (this.moveRange == MoveRangeType.RangeA)
 				{
 					if (dataNo != this.rangeA)
 					{
-						flag = true;
+						changed = true;
 					}
-					this.FlushRange(obj, obj2, this.rangeA, this.rangeB);
+					this.FlushRange(dc, backDC, this.rangeA, this.rangeB);
 					this.UpdateRangeA(ref this.rangeA, ref this.rangeB, dataNo);
-					if (obj != null)
+					if (dc != null)
 					{
-						this.DrawRange(obj, this.rangeA, this.rangeB);
+						this.DrawRange(dc, this.rangeA, this.rangeB);
 					}
 				}
-				else if (this.moveRange == TrendRange.MoveRangeType.RangeB)
+				else if (this.moveRange == MoveRangeType.RangeB)
 				{
 					if (dataNo != this.rangeB)
 					{
-						flag = true;
+						changed = true;
 					}
-					this.FlushRange(obj, obj2, this.rangeA, this.rangeB);
+					this.FlushRange(dc, backDC, this.rangeA, this.rangeB);
 					this.UpdateRangeB(ref this.rangeA, ref this.rangeB, dataNo);
-					if (obj != null)
+					if (dc != null)
 					{
-						this.DrawRange(obj, this.rangeA, this.rangeB);
+						this.DrawRange(dc, this.rangeA, this.rangeB);
 					}
 				}
-				DrawIF.RestoreState(obj2);
-				DrawIF.RestoreState(obj);
-				if (flag && this.ValueChanged != null)
+				DrawIF.RestoreState(backDC);
+				DrawIF.RestoreState(dc);
+				if (changed && this.ValueChanged != null)
 				{
 					this.ValueChanged(this, null);
 				}
@@ -360,13 +360,13 @@ namespace MelviRix.Graph.Trend
 			TrendAxis xAxis = ((TrendGraph)trendScreen.parent).XAxis;
 			DataStatus dataStatus = DataStatus.Normal;
 			Point point = default(Point);
-			((GraphObj)trendScreen).GetOrigin(ref point);
+			trendScreen.GetOrigin(ref point);
 			// The 2-pixel widening on each side covers the double outline and matches the hit
 			// band.
-			int x = xAxis.GetX(rangeA, ref dataStatus) + (int)point.X - 2;
-			int x2 = xAxis.GetX(rangeB, ref dataStatus) + (int)point.X + 2;
-			int y = ((GraphObj)trendScreen).Rect.Top + (int)point.Y;
-			int height = ((GraphObj)trendScreen).Height;
+			int x = xAxis.GetX(rangeA, ref dataStatus) + point.X - 2;
+			int x2 = xAxis.GetX(rangeB, ref dataStatus) + point.X + 2;
+			int y = trendScreen.Rect.Top + point.Y;
+			int height = trendScreen.Height;
 			this.Flush(new Rectangle(x, y, x2 - x, height));
 		}
 		public override void Flush(object dc, object backDC)
@@ -399,20 +399,20 @@ namespace MelviRix.Graph.Trend
 		}
 		public void UpdateRangePos(long newRangeA, long newRangeB)
 		{
-			object obj = this.BackDC();
-			object obj2 = this.DC();
-			DrawIF.SaveState(obj2);
-			DrawIF.SaveState(obj);
+			object backDC = this.BackDC();
+			object dc = this.DC();
+			DrawIF.SaveState(dc);
+			DrawIF.SaveState(backDC);
 			// The old box is erased and flushed before the edges change, then the new box is drawn
 			// to the back buffer and flushed.
-			this.Erase(obj);
-			this.Flush(obj2, obj);
+			this.Erase(backDC);
+			this.Flush(dc, backDC);
 			this.rangeA = newRangeA;
 			this.rangeB = newRangeB;
-			this.DrawPrivate(obj);
-			this.Flush(obj2, obj);
-			DrawIF.RestoreState(obj);
-			DrawIF.RestoreState(obj2);
+			this.DrawPrivate(backDC);
+			this.Flush(dc, backDC);
+			DrawIF.RestoreState(backDC);
+			DrawIF.RestoreState(dc);
 		}
 		/// <summary>
 		/// nextNo is one past the last recorded data number and is the upper bound for both edges.
@@ -427,23 +427,23 @@ namespace MelviRix.Graph.Trend
 		/// </summary>
 		protected long GetDataNo(int x)
 		{
-			long dataNo = ((TrendAxis)this.xAxis).GetDataNo(x);
-			if (dataNo == -1L)
+			long dataNo = this.xAxis.GetDataNo(x);
+			if (dataNo == -1)
 			{
-				dataNo = 0L;
+				dataNo = 0;
 			}
 			if (dataNo >= this.nextNo)
 			{
-				dataNo = this.nextNo - 1L;
+				dataNo = this.nextNo - 1;
 			}
 			return dataNo;
 		}
 		protected void ScrollX(int value)
 		{
-			TrendGraph trendGraph = (TrendGraph)base.GetParent(typeof(TrendGraph));
+			TrendGraph trendGraph = (TrendGraph)this.GetParent(typeof(TrendGraph));
 			if (trendGraph != null)
 			{
-				trendGraph.ScrollX((long)value);
+				trendGraph.ScrollX(value);
 			}
 		}
 		/// <summary>
@@ -453,16 +453,16 @@ namespace MelviRix.Graph.Trend
 		protected bool IsRangeSelected(long range, Point point)
 		{
 			bool result = false;
-			if (range >= 0L)
+			if (range >= 0)
 			{
 				TrendScreen trendScreen = (TrendScreen)this.parent;
 				TrendAxis xAxis = ((TrendGraph)trendScreen.parent).XAxis;
 				DataStatus dataStatus = DataStatus.Normal;
-				Point point2 = default(Point);
-				((GraphObj)trendScreen).GetOrigin(ref point2);
-				int x = ((TrendAxis)xAxis).GetVX(range, ref dataStatus) + (int)point2.X - 2;
-				int y = ((GraphObj)trendScreen).Rect.Top + (int)point2.Y;
-				int height = ((GraphObj)trendScreen).Height;
+				Point origin = default(Point);
+				trendScreen.GetOrigin(ref origin);
+				int x = xAxis.GetVX(range, ref dataStatus) + origin.X - 2;
+				int y = trendScreen.Rect.Top + origin.Y;
+				int height = trendScreen.Height;
 				int width = 5;
 				Rectangle rectangle = new Rectangle(x, y, width, height);
 				result = rectangle.Contains(point);
@@ -475,22 +475,22 @@ namespace MelviRix.Graph.Trend
 		/// </summary>
 		protected void UpdateRangeA(ref long rangeA, ref long rangeB, long newRange)
 		{
-			long num = rangeB - rangeA;
-			if (newRange < 0L)
+			long width = rangeB - rangeA;
+			if (newRange < 0)
 			{
-				newRange = 0L;
+				newRange = 0;
 			}
-			if (newRange > this.nextNo - num - 1L)
+			if (newRange > this.nextNo - width - 1)
 			{
-				newRange = this.nextNo - num - 1L;
+				newRange = this.nextNo - width - 1;
 			}
 			rangeA = newRange;
-			rangeB = rangeA + num;
+			rangeB = rangeA + width;
 			// This only applies when the width already exceeds the recorded data. In that case the
 			// right edge is pinned to the last data number and the span shrinks.
-			if (rangeB > this.nextNo - 1L)
+			if (rangeB > this.nextNo - 1)
 			{
-				rangeB = this.nextNo - 1L;
+				rangeB = this.nextNo - 1;
 			}
 		}
 		/// <summary>
@@ -499,22 +499,22 @@ namespace MelviRix.Graph.Trend
 		/// </summary>
 		protected void UpdateRangeB(ref long rangeA, ref long rangeB, long newRange)
 		{
-			long num = rangeB - rangeA;
-			if (newRange < num)
+			long width = rangeB - rangeA;
+			if (newRange < width)
 			{
-				newRange = num;
+				newRange = width;
 			}
-			if (newRange > this.nextNo - 1L)
+			if (newRange > this.nextNo - 1)
 			{
-				newRange = this.nextNo - 1L;
+				newRange = this.nextNo - 1;
 			}
 			rangeB = newRange;
-			rangeA = rangeB - num;
+			rangeA = rangeB - width;
 			// This is reached only when the right edge was capped below the width. The left edge
 			// then stops at 0 and the span shrinks.
-			if (rangeA < 0L)
+			if (rangeA < 0)
 			{
-				rangeA = 0L;
+				rangeA = 0;
 			}
 		}
 		private enum MoveRangeType
