@@ -29,7 +29,7 @@ namespace MelviRix.Graph.Trend
 		{
 			if (this.showValue)
 			{
-				if (!base.isPrint)
+				if (!this.isPrint)
 				{
 					this.DrawCursorBalloon(dc, cursor);
 					return;
@@ -43,12 +43,12 @@ namespace MelviRix.Graph.Trend
 		}
 		protected override void FlushCursor(object dc, object backDC, long cursor)
 		{
-			if (cursor >= 0L)
+			if (cursor >= 0)
 			{
 				if (this.showValue)
 				{
-					TrendScreen trendScreen = base.parent as TrendScreen;
-					TrendGraph trendGraph = base.parent.parent as TrendGraph;
+					TrendScreen trendScreen = this.parent as TrendScreen;
+					TrendGraph trendGraph = this.parent.parent as TrendGraph;
 					TrendAxis xAxis = trendGraph.XAxis;
 					DataStatus dataStatus = DataStatus.Normal;
 					Point point = Point.Empty;
@@ -59,18 +59,18 @@ namespace MelviRix.Graph.Trend
 					// of it. This matches the offset used by the left-side balloon in DrawBalloon.
 					if (left > (trendScreen.Rect.Left + trendScreen.Rect.Right) / 2)
 					{
-						left += point.X - base.XS(this.balloonWidth + 3);
+						left += point.X - this.XS(this.balloonWidth + 3);
 					}
 					else
 					{
-						left += point.X - base.XS(2);
+						left += point.X - this.XS(2);
 					}
 					int y = trendScreen.Rect.Top + point.Y;
 					// The strip is balloonWidth+7 wide so it covers the balloon, its margin and
 					// the cursor line on either side.
-					int width = base.XS(this.balloonWidth + 7);
+					int width = this.XS(this.balloonWidth + 7);
 					int height = trendScreen.Height;
-					base.Flush(new Rectangle(left, y, width, height));
+					this.Flush(new Rectangle(left, y, width, height));
 					return;
 				}
 				base.FlushCursor(dc, backDC, cursor);
@@ -80,56 +80,56 @@ namespace MelviRix.Graph.Trend
 		{
 			if (this.showValue)
 			{
-				XAxis xAxis = (base.parent.parent as TrendGraph).XAxis;
+				XAxis xAxis = (this.parent.parent as TrendGraph).XAxis;
 				DataStatus dataStatus = DataStatus.Normal;
 				long from;
 				long to;
 				xAxis.GetDrawArea(out from, out to);
-				if (this.cursorA >= 0L || this.cursorB >= 0L)
+				if (this.cursorA >= 0 || this.cursorB >= 0)
 				{
                     DrawIF.SaveState(dc);
-					base.Clip(dc);
+					this.Clip(dc);
 					if (this.cursorA != this.cursorB)
 					{
-						if (this.cursorA >= 0L && this.cursorA >= from && this.cursorA <= to)
+						if (this.cursorA >= 0 && this.cursorA >= from && this.cursorA <= to)
 						{
 							// The erased strip covers one balloon width plus margin on each side
 							// of the cursor, so it works whichever way the balloon faced. It is in
 							// screen-relative X, and clamping at 0 shrinks the width by the same
 							// amount so the right edge stays put.
-							int left = xAxis.GetX(this.cursorA, ref dataStatus) - xAxis.Rect.Left - base.XS(this.balloonWidth + 4);
-							int width = base.XS(this.balloonWidth * 2 + 8);
+							int left = xAxis.GetX(this.cursorA, ref dataStatus) - xAxis.Rect.Left - this.XS(this.balloonWidth + 4);
+							int width = this.XS(this.balloonWidth * 2 + 8);
 							if (left < 0)
 							{
 								width += left;
 								left = 0;
 							}
-							(base.parent as TrendScreen).DrawArea(dc, left, width);
+							(this.parent as TrendScreen).DrawArea(dc, left, width);
 						}
-						if (this.cursorB >= 0L && this.cursorB >= from && this.cursorB <= to)
+						if (this.cursorB >= 0 && this.cursorB >= from && this.cursorB <= to)
 						{
-							int left = xAxis.GetX(this.cursorB, ref dataStatus) - xAxis.Rect.Left - base.XS(this.balloonWidth + 4);
-							int width = base.XS(this.balloonWidth * 2 + 8);
+							int left = xAxis.GetX(this.cursorB, ref dataStatus) - xAxis.Rect.Left - this.XS(this.balloonWidth + 4);
+							int width = this.XS(this.balloonWidth * 2 + 8);
 							if (left < 0)
 							{
 								width += left;
 								left = 0;
 							}
-							(base.parent as TrendScreen).DrawArea(dc, left, width);
+							(this.parent as TrendScreen).DrawArea(dc, left, width);
 						}
 					}
-					else if (this.cursorA >= 0L && this.cursorA >= from && this.cursorA <= to)
+					else if (this.cursorA >= 0 && this.cursorA >= from && this.cursorA <= to)
 					{
-						int left = xAxis.GetX(this.cursorA, ref dataStatus) - xAxis.Rect.Left - base.XS(this.balloonWidth + 4);
-						int width = base.XS(this.balloonWidth * 2 + 8);
+						int left = xAxis.GetX(this.cursorA, ref dataStatus) - xAxis.Rect.Left - this.XS(this.balloonWidth + 4);
+						int width = this.XS(this.balloonWidth * 2 + 8);
 						if (left < 0)
 						{
 							width += left;
 							left = 0;
 						}
-						(base.parent as TrendScreen).DrawArea(dc, left, width);
+						(this.parent as TrendScreen).DrawArea(dc, left, width);
 					}
-					(base.parent as TrendScreen).DrawRange(dc);
+					(this.parent as TrendScreen).DrawRange(dc);
 					DrawIF.RestoreState(dc);
 				}
 			}
@@ -140,26 +140,26 @@ namespace MelviRix.Graph.Trend
 		}
 		public override PColor GetBackground()
 		{
-			return base.parent.GetBackground();
+			return this.parent.GetBackground();
 		}
 		public override void ShowValue(bool show, bool flush)
 		{
 			if (flush)
 			{
-				object obj = base.BackDC();
-				object obj2 = base.DC();
-                DrawIF.SaveState(obj2);
-                DrawIF.SaveState(obj);
+				object backDC = this.BackDC();
+				object dc = this.DC();
+                DrawIF.SaveState(dc);
+                DrawIF.SaveState(backDC);
 				// Order matters here. The old balloons are erased using the old showValue and
 				// flushed, and only then is the flag switched and the cursor redrawn under the new
 				// mode.
-				this.Erase(obj);
-				base.Flush(obj2, obj);
+				this.Erase(backDC);
+				this.Flush(dc, backDC);
 				this.showValue = show;
-				this.DrawPrivate(obj);
-				base.Flush(obj2, obj);
-                DrawIF.RestoreState(obj);
-                DrawIF.RestoreState(obj2);
+				this.DrawPrivate(backDC);
+				this.Flush(dc, backDC);
+                DrawIF.RestoreState(backDC);
+                DrawIF.RestoreState(dc);
 			}
 			else
 			{
@@ -172,41 +172,41 @@ namespace MelviRix.Graph.Trend
 		}
 		private void DrawCursorBalloon(object dc, long cursor)
 		{
-			TrendGraph trendGraph = base.parent.parent as TrendGraph;
+			TrendGraph trendGraph = this.parent.parent as TrendGraph;
 			XAxis xAxis = trendGraph.XAxis;
 			long from;
 			long to;
 			xAxis.GetDrawArea(out from, out to);
 			Rectangle rectangle = default(Rectangle);
-			if (cursor >= 0L && cursor >= from && cursor <= to)
+			if (cursor >= 0 && cursor >= from && cursor <= to)
 			{
-				base.Clip(dc);
+				this.Clip(dc);
 				trendGraph.GetLocation(ref rectangle);
 				DataStatus dataStatus = DataStatus.Normal;
-				int top = base.parent.Rect.Top + rectangle.Top;
-				int bottom = top + base.parent.Height;
+				int top = this.parent.Rect.Top + rectangle.Top;
+				int bottom = top + this.parent.Height;
 				int cursorX = xAxis.GetX(cursor, ref dataStatus);
 				TrendScreen trendScreen = trendGraph.scroll as TrendScreen;
 				// The balloon goes to the left of the cursor when the cursor is past the screen's
 				// horizontal centre. This test uses the X before the graph offset is added, so it
 				// stays in screen coordinates.
-				bool flag = cursorX > (trendScreen.Rect.Left + trendScreen.Rect.Right) / 2;
+				bool balloonLeft = cursorX > (trendScreen.Rect.Left + trendScreen.Rect.Right) / 2;
 				cursorX += rectangle.Left;
-				DrawIF.DrawLine(dc, new Point(cursorX, top), new Point(cursorX, bottom), base.ForeColor);
+				DrawIF.DrawLine(dc, new Point(cursorX, top), new Point(cursorX, bottom), this.ForeColor);
 				PColor background = this.GetBackground();
 				Wave activeWave = trendScreen.GetActiveWave();
-				foreach (GraphObj graphObj in base.parent.children)
+				foreach (GraphObj graphObj in this.parent.children)
 				{
 					if (graphObj != this && graphObj is Wave && graphObj.Visible && graphObj != activeWave)
 					{
 						Wave wave = (Wave)graphObj;
-						this.DrawCircleBalloon(dc, cursor, cursorX, rectangle.Top, flag, background, wave);
+						this.DrawCircleBalloon(dc, cursor, cursorX, rectangle.Top, balloonLeft, background, wave);
 					}
 				}
 				// The active wave is drawn last so its balloon ends up on top of the others.
 				if (activeWave != null && activeWave.Visible)
 				{
-					this.DrawCircleBalloon(dc, cursor, cursorX, rectangle.Top, flag, background, activeWave);
+					this.DrawCircleBalloon(dc, cursor, cursorX, rectangle.Top, balloonLeft, background, activeWave);
 				}
 			}
 		}
@@ -214,20 +214,20 @@ namespace MelviRix.Graph.Trend
 		{
 			DataStatus status;
 			double value;
-			byte b;
-			wave.GetData(cursor, out value, out status, out b);
+			byte alarm;
+			wave.GetData(cursor, out value, out status, out alarm);
 			if (status == DataStatus.Normal || status == DataStatus.OverPlus || status == DataStatus.OverMinus)
 			{
 				DataStatus dataStatus = status;
 				int y = wave.GetY(value, ref dataStatus);
 				// A Y at or beyond the 16-bit limits, or a Hold status, means there is no
 				// plottable point, so no balloon is drawn.
-				if (y > -32768 && y < 32767 && dataStatus != DataStatus.Hold)
+				if (y > short.MinValue && y < short.MaxValue && dataStatus != DataStatus.Hold)
 				{
 					y += offsetY;
 					IChannel channel = wave.GetChannel();
 					this.DrawBalloon(dc, x, y, direction, wave.ForeColor, background, DigitFormat.Fixed, channel.GetTagInfo().decimalPoint, status, value, channel.GetUnit(), wave);
-					DrawIF.DrawEllipse(dc, new Rectangle(x - base.XS(2), y - base.XS(2), base.XS(4), base.XS(4)), base.ForeColor, 1);
+					DrawIF.DrawEllipse(dc, new Rectangle(x - this.XS(2), y - this.XS(2), this.XS(4), this.XS(4)), this.ForeColor, 1);
 				}
 			}
 		}
@@ -236,10 +236,10 @@ namespace MelviRix.Graph.Trend
 			string str;
 			this.MakeValueStr(formatType, deciPos, status, value, unit, out str);
 			string text = this.MakeCaptionStr(wave);
-			int width = base.XS(this.balloonWidth - 2);
-			text = this.MakeOmitString(dc, text, (float)width);
-			Size size = DrawIF.MeasureString(dc, text, base.FontSize, FontStyle.Regular, null);
-			Size size2 = DrawIF.MeasureString(dc, str, base.FontSize, FontStyle.Regular, null);
+			int width = this.XS(this.balloonWidth - 2);
+			text = this.MakeOmitString(dc, text, width);
+			Size size = DrawIF.MeasureString(dc, text, this.FontSize, FontStyle.Regular, null);
+			Size size2 = DrawIF.MeasureString(dc, str, this.FontSize, FontStyle.Regular, null);
 			if (width < size.Width || width < size2.Width)
 			{
 				int length = str.Length;
@@ -251,34 +251,34 @@ namespace MelviRix.Graph.Trend
 				// character, with the division done in integers. It only ever shrinks FontSize,
 				// and the change persists on the object for later balloons.
 				int fontSize = (int)(width / length * 1.5);
-				if (fontSize < base.FontSize)
+				if (fontSize < this.FontSize)
 				{
-					base.FontSize = fontSize;
+					this.FontSize = fontSize;
 				}
 			}
-			string text2 = text + "\n" + str;
+			string balloonText = text + "\n" + str;
 			// The balloon fill is the background at 70% alpha, so the curve stays partly visible
 			// beneath it.
-			PColor background2 = new PColor((int)(background.A * 0.7), background.R, background.G, background.B);
+			PColor balloonBackground = new PColor((int)(background.A * 0.7), background.R, background.G, background.B);
 			if (!direction)
 			{
-				Trip.DrawRightTrip(dc, x + base.XS(4), y, base.XS(this.balloonWidth), size.Height + size2.Height + 2, base.FontSize, foreground, background2, text2, base.isPrint, base.xScale, base.yScale);
+				Trip.DrawRightTrip(dc, x + this.XS(4), y, this.XS(this.balloonWidth), size.Height + size2.Height + 2, this.FontSize, foreground, balloonBackground, balloonText, this.isPrint, this.xScale, this.yScale);
 				return;
 			}
-			Trip.DrawLeftTrip(dc, x - base.XS(3 + this.balloonWidth), y, base.XS(this.balloonWidth), size.Height + size2.Height + 2, base.FontSize, foreground, background2, text2, base.isPrint, base.xScale, base.yScale);
+			Trip.DrawLeftTrip(dc, x - this.XS(3 + this.balloonWidth), y, this.XS(this.balloonWidth), size.Height + size2.Height + 2, this.FontSize, foreground, balloonBackground, balloonText, this.isPrint, this.xScale, this.yScale);
 		}
 		private void PrintCursorBalloon(object dc, long cursor)
 		{
 			int labelCount = 0;
-			if ((1 & (int)base.labelMode) == 1)
+			if ((1 & (int)this.labelMode) == 1)
 			{
 				labelCount++;
 			}
-			if ((2 & (int)base.labelMode) == 2)
+			if ((2 & (int)this.labelMode) == 2)
 			{
 				labelCount++;
 			}
-			if ((4 & (int)base.labelMode) == 4)
+			if ((4 & (int)this.labelMode) == 4)
 			{
 				labelCount++;
 			}
@@ -293,22 +293,22 @@ namespace MelviRix.Graph.Trend
 			{
 				this.balloonWidth = 80 + (labelCount - 1) * 30;
 			}
-			TrendGraph trendGraph = base.parent.parent as TrendGraph;
+			TrendGraph trendGraph = this.parent.parent as TrendGraph;
 			XAxis xAxis = trendGraph.XAxis;
 			long from;
 			long to;
 			xAxis.GetDrawArea(out from, out to);
 			Rectangle rectangle = default(Rectangle);
-			if (cursor >= 0L && cursor >= from && cursor <= to)
+			if (cursor >= 0 && cursor >= from && cursor <= to)
 			{
-				base.Clip(dc);
+				this.Clip(dc);
 				trendGraph.GetLocation(ref rectangle);
 				DataStatus dataStatus = DataStatus.Normal;
-				int top = base.parent.Rect.Top + rectangle.Top;
-				int bottom = top + base.parent.Height;
+				int top = this.parent.Rect.Top + rectangle.Top;
+				int bottom = top + this.parent.Height;
 				int cursorX = xAxis.GetX(cursor, ref dataStatus);
 				TrendScreen trendScreen = trendGraph.scroll as TrendScreen;
-				bool flag = cursorX > (trendScreen.Rect.Left + trendScreen.Rect.Right) / 2;
+				bool balloonLeft = cursorX > (trendScreen.Rect.Left + trendScreen.Rect.Right) / 2;
 				// The lower and higher of the two cursors decide which way each balloon faces.
 				// With equal cursors both are the same value.
 				long minCursor = (this.cursorA >= this.cursorB) ? this.cursorB : this.cursorA;
@@ -320,53 +320,53 @@ namespace MelviRix.Graph.Trend
 				// When both cursors are on the right half and closer than one balloon width, the
 				// later cursor's balloon flips to the right side so the two balloons do not
 				// overlap. The next block mirrors this for the left half.
-				if (minRight && maxRight && maxX - minX < base.XS(this.balloonWidth) && cursor == maxCursor)
+				if (minRight && maxRight && maxX - minX < this.XS(this.balloonWidth) && cursor == maxCursor)
 				{
-					flag = false;
+					balloonLeft = false;
 				}
-				if (!minRight && !maxRight && maxX - minX < base.XS(this.balloonWidth) && cursor == minCursor)
+				if (!minRight && !maxRight && maxX - minX < this.XS(this.balloonWidth) && cursor == minCursor)
 				{
-					flag = true;
+					balloonLeft = true;
 				}
 				// When the cursors sit on opposite halves and are closer than two balloon widths,
 				// the balloons face away from each other: the lower cursor's balloon goes left and
 				// the higher cursor's goes right.
-				if (!minRight && maxRight && maxX - minX < base.XS(this.balloonWidth) * 2)
+				if (!minRight && maxRight && maxX - minX < this.XS(this.balloonWidth) * 2)
 				{
 					if (cursor == minCursor)
 					{
-						flag = true;
+						balloonLeft = true;
 					}
 					else
 					{
-						flag = false;
+						balloonLeft = false;
 					}
 				}
 				// This check runs last, so it overrides the flips above and keeps a balloon from
 				// running past the screen edge.
-				if (flag && minX - base.XS(this.balloonWidth) < trendScreen.Rect.Left && cursor == minCursor)
+				if (balloonLeft && minX - this.XS(this.balloonWidth) < trendScreen.Rect.Left && cursor == minCursor)
 				{
-					flag = false;
+					balloonLeft = false;
 				}
-				if (!flag && maxX + base.XS(this.balloonWidth) > trendScreen.Rect.Right && cursor == maxCursor)
+				if (!balloonLeft && maxX + this.XS(this.balloonWidth) > trendScreen.Rect.Right && cursor == maxCursor)
 				{
-					flag = true;
+					balloonLeft = true;
 				}
 				cursorX += rectangle.Left;
-				if (!base.isPrint)
+				if (!this.isPrint)
 				{
-					DrawIF.DrawLine(dc, new Point(cursorX, top), new Point(cursorX, bottom), base.ForeColor);
+					DrawIF.DrawLine(dc, new Point(cursorX, top), new Point(cursorX, bottom), this.ForeColor);
 				}
 				else
 				{
-					DrawIF.DrawDotLine(dc, new Point(cursorX, top), new Point(cursorX, bottom), base.ForeColor);
+					DrawIF.DrawDotLine(dc, new Point(cursorX, top), new Point(cursorX, bottom), this.ForeColor);
 				}
 				PColor background = this.GetBackground();
-				Size size = DrawIF.MeasureString(dc, "WWW", base.FontSize, FontStyle.Regular, null);
-				int margin = base.YS(6);
+				Size size = DrawIF.MeasureString(dc, "WWW", this.FontSize, FontStyle.Regular, null);
+				int margin = this.YS(6);
 				int lineHeight = size.Height + margin;
-				List<TrendBalloonCursor.DrawCursorContext> list = new List<TrendBalloonCursor.DrawCursorContext>();
-				foreach (GraphObj graphObj in base.parent.children)
+				List<DrawCursorContext> list = new List<DrawCursorContext>();
+				foreach (GraphObj graphObj in this.parent.children)
 				{
 					if (graphObj != this && graphObj is Wave && graphObj.Visible)
 					{
@@ -374,7 +374,7 @@ namespace MelviRix.Graph.Trend
 						int waveY = 0;
 						if (this.GetWaveCursorY(wave, cursor, out waveY))
 						{
-							list.Add(new TrendBalloonCursor.DrawCursorContext
+							list.Add(new DrawCursorContext
 							{
 								wave = wave,
 								waveY = rectangle.Top + waveY,
@@ -385,7 +385,7 @@ namespace MelviRix.Graph.Trend
 				}
 				// The stacking passes below assume the balloons are ordered by their curve's Y on
 				// screen, top to bottom.
-				list.Sort(delegate(TrendBalloonCursor.DrawCursorContext dw1, TrendBalloonCursor.DrawCursorContext dw2)
+				list.Sort(delegate(DrawCursorContext dw1, DrawCursorContext dw2)
 				{
 					return dw1.waveY.CompareTo(dw2.waveY);
 				});
@@ -394,7 +394,7 @@ namespace MelviRix.Graph.Trend
 					// The middle entry keeps its natural position, and the two loops spread the
 					// others out from it.
 					int middle = list.Count / 2;
-					this.PrintCircleBalloon(dc, cursor, cursorX, list[middle].balloonY, list[middle].waveY, flag, background, list[middle].wave);
+					this.PrintCircleBalloon(dc, cursor, cursorX, list[middle].balloonY, list[middle].waveY, balloonLeft, background, list[middle].wave);
 					for (int i = middle + 1; i < list.Count; i++)
 					{
 						// Stack downward from the middle: if a balloon sits closer than one line
@@ -405,7 +405,7 @@ namespace MelviRix.Graph.Trend
 						{
 							list[i].balloonY = list[i - 1].balloonY + lineHeight;
 						}
-						this.PrintCircleBalloon(dc, cursor, cursorX, list[i].balloonY, list[i].waveY, flag, background, list[i].wave);
+						this.PrintCircleBalloon(dc, cursor, cursorX, list[i].balloonY, list[i].waveY, balloonLeft, background, list[i].wave);
 					}
 					// Stack upward the same way, pushing a balloon up so it ends up exactly one
 					// line height above its lower neighbour. Starting from the middle keeps the
@@ -416,7 +416,7 @@ namespace MelviRix.Graph.Trend
 						{
 							list[j].balloonY = list[j + 1].balloonY - lineHeight;
 						}
-						this.PrintCircleBalloon(dc, cursor, cursorX, list[j].balloonY, list[j].waveY, flag, background, list[j].wave);
+						this.PrintCircleBalloon(dc, cursor, cursorX, list[j].balloonY, list[j].waveY, balloonLeft, background, list[j].wave);
 					}
 				}
 			}
@@ -425,8 +425,8 @@ namespace MelviRix.Graph.Trend
 		{
 			DataStatus status;
 			double value;
-			byte b;
-			wave.GetData(cursor, out value, out status, out b);
+			byte alarm;
+			wave.GetData(cursor, out value, out status, out alarm);
 			if (status == DataStatus.Normal || status == DataStatus.OverPlus || status == DataStatus.OverMinus)
 			{
 				int balloonX = x;
@@ -434,23 +434,23 @@ namespace MelviRix.Graph.Trend
 				{
 					// The balloon's anchor is shifted 5 units away from the cursor, on the side it
 					// faces. The leader line then joins the curve point to the balloon edge.
-					balloonX -= base.XS(5);
+					balloonX -= this.XS(5);
 				}
 				else
 				{
-					balloonX += base.XS(5);
+					balloonX += this.XS(5);
 				}
-				if (cursorY > -32768 && cursorY < 32767 && status != DataStatus.Hold)
+				if (cursorY > short.MinValue && cursorY < short.MaxValue && status != DataStatus.Hold)
 				{
 					IChannel channel = wave.GetChannel();
 					this.PrintBalloon(dc, balloonX, balloonY, direction, wave.ForeColor, background, DigitFormat.Fixed, channel.GetTagInfo().decimalPoint, status, value, channel.GetUnit(), wave);
-					DrawIF.DrawEllipse(dc, new Rectangle(x - base.XS(2), cursorY - base.XS(2), base.XS(4), base.XS(4)), base.ForeColor, 1);
+					DrawIF.DrawEllipse(dc, new Rectangle(x - this.XS(2), cursorY - this.XS(2), this.XS(4), this.XS(4)), this.ForeColor, 1);
 					if (direction)
 					{
-						DrawIF.DrawLine(dc, new Point(x, cursorY), new Point(balloonX - base.XS(4), balloonY), wave.ForeColor);
+						DrawIF.DrawLine(dc, new Point(x, cursorY), new Point(balloonX - this.XS(4), balloonY), wave.ForeColor);
 						return;
 					}
-					DrawIF.DrawLine(dc, new Point(x, cursorY), new Point(balloonX + base.XS(4), balloonY), wave.ForeColor);
+					DrawIF.DrawLine(dc, new Point(x, cursorY), new Point(balloonX + this.XS(4), balloonY), wave.ForeColor);
 				}
 			}
 		}
@@ -459,36 +459,36 @@ namespace MelviRix.Graph.Trend
 			string str;
 			this.MakeValueStr(formatType, deciPos, status, value, unit, out str);
 			string text = "";
-			string text2 = this.MakeCaptionStr(wave);
-			int width = base.XS(this.balloonWidth - 2);
+			string caption = this.MakeCaptionStr(wave);
+			int width = this.XS(this.balloonWidth - 2);
 			if (TrendCursor.PrintDetail)
 			{
 				// In detail mode the caption is shortened so that the caption together with ":
 				// value" fits, and the value itself is never truncated.
-				text2 = this.MakeOmitString(dc, text2, ": " + str, (float)width);
-				text = text2 + ": " + str;
+				caption = this.MakeOmitString(dc, caption, ": " + str, width);
+				text = caption + ": " + str;
 			}
 			else
 			{
-				text = this.MakeOmitString(dc, text2, (float)width);
+				text = this.MakeOmitString(dc, caption, width);
 			}
-			Size size = DrawIF.MeasureString(dc, text, base.FontSize, FontStyle.Regular, null);
+			Size size = DrawIF.MeasureString(dc, text, this.FontSize, FontStyle.Regular, null);
 			if (width < size.Width)
 			{
 				int length = text.Length;
 				int fontSize = (int)(width / length * 1.5);
-				if (fontSize < base.FontSize)
+				if (fontSize < this.FontSize)
 				{
-					base.FontSize = fontSize;
+					this.FontSize = fontSize;
 				}
 			}
-			PColor background2 = new PColor((int)(background.A * 0.7), background.R, background.G, background.B);
+			PColor balloonBackground = new PColor((int)(background.A * 0.7), background.R, background.G, background.B);
 			if (!direction)
 			{
-				Trip.DrawRightTrip(dc, x + base.XS(4), y, base.XS(this.balloonWidth), size.Height + 2, base.FontSize, foreground, background2, text, base.isPrint, base.xScale, base.yScale);
+				Trip.DrawRightTrip(dc, x + this.XS(4), y, this.XS(this.balloonWidth), size.Height + 2, this.FontSize, foreground, balloonBackground, text, this.isPrint, this.xScale, this.yScale);
 				return;
 			}
-			Trip.DrawLeftTrip(dc, x - base.XS(3 + this.balloonWidth), y, base.XS(this.balloonWidth), size.Height + 2, base.FontSize, foreground, background2, text, base.isPrint, base.xScale, base.yScale);
+			Trip.DrawLeftTrip(dc, x - this.XS(3 + this.balloonWidth), y, this.XS(this.balloonWidth), size.Height + 2, this.FontSize, foreground, balloonBackground, text, this.isPrint, this.xScale, this.yScale);
 		}
 		/// <summary>
 		/// This removes trailing characters one at a time and appends "..." until str01+str02 fits
@@ -497,13 +497,13 @@ namespace MelviRix.Graph.Trend
 		private string MakeOmitString(object dc, string str01, string str02, float width)
 		{
 			string text = str01;
-			Size size = DrawIF.MeasureString(dc, str01 + str02, base.FontSize, FontStyle.Regular, null);
+			Size size = DrawIF.MeasureString(dc, str01 + str02, this.FontSize, FontStyle.Regular, null);
 			int omitted = 0;
 			while (size.Width > width && omitted < str01.Length)
 			{
 				omitted++;
 				text = str01.Substring(0, str01.Length - omitted) + "...";
-				size = DrawIF.MeasureString(dc, text + str02, base.FontSize, FontStyle.Regular, null);
+				size = DrawIF.MeasureString(dc, text + str02, this.FontSize, FontStyle.Regular, null);
 			}
 			return text;
 		}
@@ -511,10 +511,10 @@ namespace MelviRix.Graph.Trend
 		{
 			DataStatus dataStatus;
 			double value;
-			byte b;
-			wave.GetData(cursor, out value, out dataStatus, out b);
+			byte alarm;
+			wave.GetData(cursor, out value, out dataStatus, out alarm);
 			y = wave.GetY(value, ref dataStatus);
-			return y > -32768 && y < 32767 && dataStatus != DataStatus.Hold;
+			return y > short.MinValue && y < short.MaxValue && dataStatus != DataStatus.Hold;
 		}
 		private void MakeValueStr(DigitFormat type, int deciPos, DataStatus status, double value, string unit, out string str)
 		{
@@ -552,7 +552,7 @@ namespace MelviRix.Graph.Trend
 		private string MakeCaptionStr(Wave wave)
 		{
 			TagInfo tagInfo = wave.GetChannel().GetTagInfo();
-			return TagInfoUtility.GetTagDisplayTitle(tagInfo, base.labelMode);
+			return TagInfoUtility.GetTagDisplayTitle(tagInfo, this.labelMode);
 		}
 		/// <summary>
 		/// This is the single-string form of the same truncation: trailing characters are removed
@@ -561,13 +561,13 @@ namespace MelviRix.Graph.Trend
 		private string MakeOmitString(object dc, string str, float width)
 		{
 			string text = str;
-			Size size = DrawIF.MeasureString(dc, str, base.FontSize, FontStyle.Regular, null);
+			Size size = DrawIF.MeasureString(dc, str, this.FontSize, FontStyle.Regular, null);
 			int omitted = 0;
 			while (size.Width > width && omitted < str.Length)
 			{
 				omitted++;
 				text = str.Substring(0, str.Length - omitted) + "...";
-				size = DrawIF.MeasureString(dc, text, base.FontSize, FontStyle.Regular, null);
+				size = DrawIF.MeasureString(dc, text, this.FontSize, FontStyle.Regular, null);
 			}
 			return text;
 		}
