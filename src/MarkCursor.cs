@@ -423,16 +423,16 @@ namespace MelviRix.Graph.Trend
 		#region カーソル操作
 		protected long GetDataNo(int x)
 		{
-			long num = (GetParent(typeof(TrendGraph)) as TrendGraph).XAxis.GetDataNo(x);
-			if (num == -1)
+			long dataNo = (GetParent(typeof(TrendGraph)) as TrendGraph).XAxis.GetDataNo(x);
+			if (dataNo == -1)
 			{
-				num = 0;
+				dataNo = 0;
 			}
-			if (this.provider != null && num >= this.provider.NextNo)
+			if (this.provider != null && dataNo >= this.provider.NextNo)
 			{
-				num = this.provider.NextNo - 1;
+				dataNo = this.provider.NextNo - 1;
 			}
-			return num;
+			return dataNo;
 		}
 
 		private int GetPosition(long cursor)

@@ -861,9 +861,9 @@ namespace MelviRix.Graph.Trend
 			GetYZonePosition(out yt, out yb);
 			// Cursor B can be hit within a 5 pixel wide strip centred on its line, spanning the
 			// wave's Y zone.
-			Rectangle rect1 = new Rectangle(x2 - 2, yt, 5, yb - yt + 1);
-			Rectangle rect2 = new Rectangle(Math.Min(x1, x2), xh - 2, Math.Abs(x2 - x1), 5);
-			Rectangle rect3 = new Rectangle((x1 + x2) / 2 - rcNote.Width / 2, xh - 2 - rcNote.Height, rcNote.Width, rcNote.Height);
+			Rectangle cursorBRect = new Rectangle(x2 - 2, yt, 5, yb - yt + 1);
+			Rectangle horizonRect = new Rectangle(Math.Min(x1, x2), xh - 2, Math.Abs(x2 - x1), 5);
+			Rectangle noteRect = new Rectangle((x1 + x2) / 2 - rcNote.Width / 2, xh - 2 - rcNote.Height, rcNote.Width, rcNote.Height);
 
 			// The cached value mark and label rectangles are in drawing coordinates and get
 			// shifted by the screen transformation before mouse hit tests. The cursor zones are
@@ -874,15 +874,15 @@ namespace MelviRix.Graph.Trend
 			rcTrans2.Offset(clip.Transformation());
 
 			// check
-			if (rect3.Contains(point))
+			if (noteRect.Contains(point))
 			{
 				selected = MarkPartType.Note;
 			}
-			else if (rect1.Contains(point))
+			else if (cursorBRect.Contains(point))
 			{
 				selected = MarkPartType.CursorB;
 			}
-			else if (rect2.Contains(point))
+			else if (horizonRect.Contains(point))
 			{
 				selected = MarkPartType.Horizon;
 			}

@@ -59,7 +59,7 @@ namespace MelviRix.Graph.Trend
     {
       // Matches are gathered first and removed afterwards, because removing from children during
       // the foreach would break the enumeration.
-      List<GraphObj> children = new List<GraphObj>();
+      List<GraphObj> matches = new List<GraphObj>();
       if (this.children != null)
       {
         // Every child is cast to MarkLVRTStatistics, so the group must hold only marks added
@@ -69,10 +69,10 @@ namespace MelviRix.Graph.Trend
           // Only the anchor is tested, and both bounds are inclusive.
           if (t.CursorA >= start && t.CursorA <= end)
           {
-            children.Add(t);
+            matches.Add(t);
           }
         }
-        foreach (MarkLVRTStatistics child in children)
+        foreach (MarkLVRTStatistics child in matches)
         {
           this.DeleteMark(child);
         }
@@ -102,13 +102,13 @@ namespace MelviRix.Graph.Trend
       this.DrawPrivate(dc);
       if (this.children != null)
       {
-        long num;
-        long num1;
-        this.GetDrawArea(out num, out num1);
+        long start;
+        long end;
+        this.GetDrawArea(out start, out end);
         foreach (MarkLVRTStatistics child in this.children)
         {
           // Only visible marks whose covered sample range touches the axis draw area are painted.
-          if (!child.Visible || !child.IsDataNoRangeOverlapped(num, num1))
+          if (!child.Visible || !child.IsDataNoRangeOverlapped(start, end))
           {
             continue;
           }
@@ -123,7 +123,7 @@ namespace MelviRix.Graph.Trend
 
     public override bool IsSelected(Point point, bool visible, bool enable)
     {
-      bool flag = false;
+      bool selected = false;
       if (this.children != null)
       {
         // The first hit in child order wins. A miss leaves the previous SelectedMark in place.
@@ -134,11 +134,11 @@ namespace MelviRix.Graph.Trend
             continue;
           }
           this.SelectedMark = child;
-          flag = true;
+          selected = true;
           break;
         }
       }
-      return flag;
+      return selected;
     }
 
     protected void OnActivated(object sender, EventArgs args)

@@ -98,21 +98,21 @@ namespace MelviRix.Graph.Trend
 				// The callout text is four points smaller than the graph font.
 				int fsize = FontSize - 4;
 				string label = GetLabel();
-				Point point2 = point;
+				Point notePos = point;
 				Size size = DrawIF.MeasureString(dc, label, fsize, MelviRix.Platform.FontStyle.Regular);
 				int xp = XS(xPad);
 				int yp = YS(yPad);
 				// The stored padding is scaled and then clamped to the graph, so an out-of-range
 				// drag cannot place the box outside it.
 				CheckPad(point, size, drawRect, ref xp, ref yp);
-				point2.Offset(xp, yp);
+				notePos.Offset(xp, yp);
 				// The box is 2 pixels wider than the text so the text does not touch the border.
-				UpdateNoteRect(new Rectangle(point2.X, point2.Y, size.Width + 2, size.Height));
+				UpdateNoteRect(new Rectangle(notePos.X, notePos.Y, size.Width + 2, size.Height));
 				DrawIF.FillRectangle(dc, GetBackground(), rcNote);
 				DrawIF.DrawRectangle(dc, MarkColor, rcNote, 1);
 				DrawIF.DrawText(dc, rcNote.X, rcNote.Y + 1, fsize, label, MarkColor);
 				// The arrow runs from the box corner to the data point.
-				DrawIF.DrawSingleArrowLine(dc, point2, point, MarkColor);
+				DrawIF.DrawSingleArrowLine(dc, notePos, point, MarkColor);
 				DrawIF.RestoreState(dc);
 			}
 		}
@@ -296,15 +296,15 @@ namespace MelviRix.Graph.Trend
 			{
 				int fsize = FontSize - 4;
 				string label = GetLabel();
-				Point point2 = point;
+				Point notePos = point;
 				// The text is measured on the back buffer, since no drawing context is passed
 				// here.
 				Size size = DrawIF.MeasureString(BackDC(), label, fsize, MelviRix.Platform.FontStyle.Regular);
 				int xp = XS(xPad);
 				int yp = YS(yPad);
 				CheckPad(point, size, drawRect, ref xp, ref yp);
-				point2.Offset(xp, yp);
-				UpdateNoteRect(new Rectangle(point2.X, point2.Y, size.Width + 2, size.Height));
+				notePos.Offset(xp, yp);
+				UpdateNoteRect(new Rectangle(notePos.X, notePos.Y, size.Width + 2, size.Height));
 			}
 		}
 
@@ -436,8 +436,8 @@ namespace MelviRix.Graph.Trend
 			graph.scroll.GetOrigin(ref origin);
 			// The box edges are compared with the pane X of the anchor to find how far the callout
 			// reaches on each side.
-			int base2 = xAxis.GetX(this.dataNo, ref status) + origin.X;
-			int baseLeft = base2, baseRight = base2;
+			int baseX = xAxis.GetX(this.dataNo, ref status) + origin.X;
+			int baseLeft = baseX, baseRight = baseX;
 			if (baseLeft > rc.Left)
 			{
 				baseLeft = rc.Left;
@@ -449,8 +449,8 @@ namespace MelviRix.Graph.Trend
 
 			// The padded span lets managers draw a note whose box reaches into view while its
 			// anchor is still off screen.
-			this.leftPadDataNo = this.dataNo - ConvertDistanceToDataNum(base2 - baseLeft, xAxis.DataPerLine);
-			this.rightPadDataNo = this.dataNo + ConvertDistanceToDataNum(baseRight - base2, xAxis.DataPerLine);
+			this.leftPadDataNo = this.dataNo - ConvertDistanceToDataNum(baseX - baseLeft, xAxis.DataPerLine);
+			this.rightPadDataNo = this.dataNo + ConvertDistanceToDataNum(baseRight - baseX, xAxis.DataPerLine);
 		}
 
 		/// <summary>

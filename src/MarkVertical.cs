@@ -323,18 +323,18 @@ namespace MelviRix.Graph.Trend
 
 		private long GetDataNo(int x)
 		{
-			long num = (GetParent(typeof(TrendGraph)) as TrendGraph).XAxis.GetDataNo(x);
+			long dataNo = (GetParent(typeof(TrendGraph)) as TrendGraph).XAxis.GetDataNo(x);
 			// -1 from the axis becomes data number 0, and results are capped at NextNo - 1, the
 			// last stored sample.
-			if (num == -1)
+			if (dataNo == -1)
 			{
-				num = 0;
+				dataNo = 0;
 			}
-			if (provider != null && num >= provider.NextNo)
+			if (provider != null && dataNo >= provider.NextNo)
 			{
-				num = provider.NextNo - 1;
+				dataNo = provider.NextNo - 1;
 			}
-			return num;
+			return dataNo;
 		}
 
 		private MarkPartType IsCursorSelected(Point point)

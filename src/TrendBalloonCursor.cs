@@ -239,8 +239,8 @@ namespace MelviRix.Graph.Trend
 			int width = this.XS(this.balloonWidth - 2);
 			text = this.MakeOmitString(dc, text, width);
 			Size size = DrawIF.MeasureString(dc, text, this.FontSize, FontStyle.Regular, null);
-			Size size2 = DrawIF.MeasureString(dc, str, this.FontSize, FontStyle.Regular, null);
-			if (width < size.Width || width < size2.Width)
+			Size valueSize = DrawIF.MeasureString(dc, str, this.FontSize, FontStyle.Regular, null);
+			if (width < size.Width || width < valueSize.Width)
 			{
 				int length = str.Length;
 				if (length < text.Length)
@@ -262,10 +262,10 @@ namespace MelviRix.Graph.Trend
 			PColor balloonBackground = new PColor((int)(background.A * 0.7), background.R, background.G, background.B);
 			if (!direction)
 			{
-				Trip.DrawRightTrip(dc, x + this.XS(4), y, this.XS(this.balloonWidth), size.Height + size2.Height + 2, this.FontSize, foreground, balloonBackground, balloonText, this.isPrint, this.xScale, this.yScale);
+				Trip.DrawRightTrip(dc, x + this.XS(4), y, this.XS(this.balloonWidth), size.Height + valueSize.Height + 2, this.FontSize, foreground, balloonBackground, balloonText, this.isPrint, this.xScale, this.yScale);
 				return;
 			}
-			Trip.DrawLeftTrip(dc, x - this.XS(3 + this.balloonWidth), y, this.XS(this.balloonWidth), size.Height + size2.Height + 2, this.FontSize, foreground, balloonBackground, balloonText, this.isPrint, this.xScale, this.yScale);
+			Trip.DrawLeftTrip(dc, x - this.XS(3 + this.balloonWidth), y, this.XS(this.balloonWidth), size.Height + valueSize.Height + 2, this.FontSize, foreground, balloonBackground, balloonText, this.isPrint, this.xScale, this.yScale);
 		}
 		private void PrintCursorBalloon(object dc, long cursor)
 		{

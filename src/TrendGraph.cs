@@ -360,7 +360,7 @@ namespace MelviRix.Graph.Trend
                         // The start is snapped by the axis, so a partly drawn pixel column is
                         // redrawn from its first sample.
                         fromDataNo = axis.GetStartNo(fromDataNo);
-                        DataStatus st = default(DataStatus);
+                        DataStatus st = DataStatus.Normal;
                         int left = axis.GetX(nextDataNo - 1, ref st) - axis.X;
                         int right = axis.GetX(currentNo - 1, ref st) - axis.X;
                         DrawIF.SaveState(backdc);
@@ -715,7 +715,7 @@ namespace MelviRix.Graph.Trend
             {
                 TrendScreen trendScreen = GetChild(typeof(TrendScreen)) as TrendScreen;
                 TrendAxis axis = GetChild(typeof(TrendAxis)) as TrendAxis;
-                DataStatus st = default(DataStatus);
+                DataStatus st = DataStatus.Normal;
                 // One sample is added on each side of the range, so marks touching the edges are
                 // redrawn in full.
                 int left = axis.GetX(startNo - 1, ref st) - axis.X;

@@ -126,10 +126,10 @@ namespace MelviRix.Graph.Trend
                     {
                         // マークの表示
                         MarkNoteManager mark = GetChild(typeof(MarkNoteManager)) as MarkNoteManager;
-                        MarkCursorManager cursor2 = GetChild(typeof(MarkCursorManager)) as MarkCursorManager;
+                        MarkCursorManager cursorMark = GetChild(typeof(MarkCursorManager)) as MarkCursorManager;
 
                         mark.Draw(dc);
-                        cursor2.Draw(dc);
+                        cursorMark.Draw(dc);
 
                         MarkVerticalManager verticalMark = GetChild(typeof(MarkVerticalManager)) as MarkVerticalManager;
                         if (verticalMark != null)
@@ -497,10 +497,10 @@ namespace MelviRix.Graph.Trend
                         lvrtMark.Draw(dc);
                     }
 
-                    MarkLVRTStatisticsManager lvrtMark2 = GetChild(typeof(MarkLVRTStatisticsManager)) as MarkLVRTStatisticsManager;
-                    if (lvrtMark2 != null)
+                    MarkLVRTStatisticsManager lvrtStatisticsMark = GetChild(typeof(MarkLVRTStatisticsManager)) as MarkLVRTStatisticsManager;
+                    if (lvrtStatisticsMark != null)
                     {
-                        lvrtMark2.Draw(dc);
+                        lvrtStatisticsMark.Draw(dc);
                     }
 
                 }
@@ -787,10 +787,10 @@ namespace MelviRix.Graph.Trend
                     lvrtMark.Draw(dc);
                 }
 
-                MarkLVRTStatisticsManager lvrtMark2 = GetChild(typeof(MarkLVRTStatisticsManager)) as MarkLVRTStatisticsManager;
-                if (lvrtMark2 != null)
+                MarkLVRTStatisticsManager lvrtStatisticsMark = GetChild(typeof(MarkLVRTStatisticsManager)) as MarkLVRTStatisticsManager;
+                if (lvrtStatisticsMark != null)
                 {
-                    lvrtMark2.Draw(dc);
+                    lvrtStatisticsMark.Draw(dc);
                 }
             }
         }

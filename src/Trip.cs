@@ -139,21 +139,21 @@ namespace MelviRix.Graph.Trend
             // Saved before any redraw so MouseMove can add the drag distance to the marker's
             // current top.
             clickPos = point.Y;
-            object backDC = base.BackDC();
-            object DC = base.DC();
+            object backDC = this.BackDC();
+            object dc = this.DC();
             // Both surfaces keep their clip and state across the redraw: the group is redrawn off
             // screen, this marker is redrawn in white on top, then the result is copied to the
             // screen.
-            DrawIF.SaveState(DC);
+            DrawIF.SaveState(dc);
             DrawIF.SaveState(backDC);
             this.parent.Clip(backDC);
             ((TripManager)this.parent).Erase(backDC);
             ((TripManager)this.parent).Draw(backDC);
             this.DrawStatusB(backDC);
-            this.parent.Clip(DC);
-            this.parent.Flush(DC, backDC);
+            this.parent.Clip(dc);
+            this.parent.Flush(dc, backDC);
             DrawIF.RestoreState(backDC);
-            DrawIF.RestoreState(DC);
+            DrawIF.RestoreState(dc);
         }
 
         /// <summary>
@@ -195,18 +195,18 @@ namespace MelviRix.Graph.Trend
             if (new_value != this.value)
             {
                 this.value = new_value;
-                object backDC = base.BackDC();
-                object DC = base.DC();
-                DrawIF.SaveState(DC);
+                object backDC = this.BackDC();
+                object dc = this.DC();
+                DrawIF.SaveState(dc);
                 DrawIF.SaveState(backDC);
                 this.parent.Clip(backDC);
                 ((TripManager)this.parent).Erase(backDC);
                 ((TripManager)this.parent).Draw(backDC);
                 this.DrawStatusB(backDC);
-                this.parent.Clip(DC);
-                this.parent.Flush(DC, backDC);
+                this.parent.Clip(dc);
+                this.parent.Flush(dc, backDC);
                 DrawIF.RestoreState(backDC);
-                DrawIF.RestoreState(DC);
+                DrawIF.RestoreState(dc);
             }
         }
 
@@ -217,16 +217,16 @@ namespace MelviRix.Graph.Trend
         /// <param name="point">押下座標</param>
         public override void MouseUp(MouseButtons button, System.Drawing.Point point, Gesture gesture = null)
         {
-            object backDC = base.BackDC();
-            object DC = base.DC();
-            DrawIF.SaveState(DC);
+            object backDC = this.BackDC();
+            object dc = this.DC();
+            DrawIF.SaveState(dc);
             DrawIF.SaveState(backDC);
             ((TrendGraph)this.parent.parent).Draw(backDC);
-            ((TrendGraph)this.parent.parent).Clip(DC);
+            ((TrendGraph)this.parent.parent).Clip(dc);
             ((TrendGraph)this.parent.parent).Clip(backDC);
-            ((TrendGraph)this.parent.parent).Flush(DC, backDC);
+            ((TrendGraph)this.parent.parent).Flush(dc, backDC);
             DrawIF.RestoreState(backDC);
-            DrawIF.RestoreState(DC);
+            DrawIF.RestoreState(dc);
             // Raised only on release, not per move, so listeners receive one final value per drag.
             if (null != this.ValueChanged)
             {
