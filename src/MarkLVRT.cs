@@ -295,7 +295,7 @@ namespace MelviRix.Graph.Trend
       Point point1 = GetPosition(dataNo, offsetX1, wave, maxValue * this.LVRTParam.floorPercentageBeforeDrop / 100);
       Point point2 = GetPosition(dataNo, offsetX1, wave, maxValue * this.LVRTParam.floorPercentageWhenDropped / 100);
       Point point3 = GetPosition(dataNo, offsetX2, wave, maxValue * this.LVRTParam.floorPercentageWhenDropped / 100);
-      Point point4 = GetPosition(dataNo, offsetX2, wave, maxValue * this.LVRTParam.floorPercentageAfterRecover / 100); ;
+      Point point4 = GetPosition(dataNo, offsetX2, wave, maxValue * this.LVRTParam.floorPercentageAfterRecover / 100);
       Point endPos = GetPosition(dataNo, this.LVRTParam.droppedDurationMS + this.LVRTParam.risingDurationMS + this.LVRTParam.afterRecoverDurationMS, wave, maxValue * this.LVRTParam.floorPercentageAfterRecover / 100);
 
       return new Point[] { startPos, point1, point2, point3, point4, endPos };
